@@ -9,6 +9,11 @@ public static class Debug
 	/// </summary>
 	private static bool isEnable = UnityEngine.Debug.isDebugBuild;
 
+	public static bool isDebugBuild
+	{
+		get { return UnityEngine.Debug.isDebugBuild; }
+	}
+
 	public static void Log(object log)
 	{
 		if (!IsEnable()) { return; }

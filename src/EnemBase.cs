@@ -52,7 +52,7 @@ public abstract class EnemBase : MonoBehaviour {
 	//毎フレーム行う処理
 	void Update () {
 		//GameModeの状態がゲームオーバーの時
-		if (mGameMgrScript_.getGameState () == GameMgr.GameMode.GameOver) {
+		if (mGameMgrScript_.getGameState () == GameMgr.GameState.Failed) {
 			//戻す処理
 			return;
 		}
@@ -100,7 +100,7 @@ public abstract class EnemBase : MonoBehaviour {
 	}
 	
 	//敵を破棄する時の処理を行うメソッド
-	protected void destroyEnem_(bool isOutOfScreen) {
+	protected void destroyEnem_(bool isOutOfScreen = false) {
 		
 		//武器との当たり判定を分離するためにレイヤーをEnemyNoDamageへ変更する
 		gameObject.layer = LayerMask.NameToLayer ("EnemyNoDamage");

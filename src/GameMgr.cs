@@ -786,7 +786,7 @@ public class GameMgr : MonoBehaviour
         Time.timeScale = Common.Const.cTimeScale_Default;
 
         // Transit.
-        StartCoroutine(delayMethod_( 0.3f, () =>  { SceneMgr.Instance.transitScene("Game"); } ));
+        StartCoroutine(delayMethod_( 0.3f, () =>  { SceneMgr.Instance.transitScene("Game", false, true); } ));
     }
 
     private void playNextLevel_()
@@ -810,6 +810,6 @@ public class GameMgr : MonoBehaviour
         Time.timeScale = Common.Const.cTimeScale_Default;
 
         // Transit.
-        StartCoroutine(delayMethod_( 0.3f, () =>  { SceneMgr.Instance.transitScene("Game"); } ));
+        StartCoroutine(delayMethod_( 0.3f, () =>  { SceneMgr.Instance.transitScene("Game", false, true); } ));
     }
 }

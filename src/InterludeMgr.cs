@@ -227,8 +227,8 @@ public class InterludeMgr : MonoBehaviour
     else
     {
       SceneMgr.Instance.transitToPrevScene(
-        transitModal : false,
-        keepDontDestroyGameObjectOnEnterScene : true
+        isShowInterstitial : false,
+        isStopBgm : true
       );
     }
     SoundMgr.Instance.stopSEAll();

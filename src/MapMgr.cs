@@ -64,7 +64,7 @@ public class MapMgr : MonoBehaviour {
                }
                string name = levelNoToLevelName_( mc.LevelNo );
                Common.Const.LevelState state = SaveDataMgr.Instance.getLevelState( name );
-               if( (int)state >= (int)Common.Const.LevelState.Cleared ) {
+               if( (int)state >= (int)Common.Const.LevelState.Cleared1 ) {
                     mMaxClearedLevelNo_ = mc.LevelNo;
                }
           }
@@ -100,7 +100,7 @@ public class MapMgr : MonoBehaviour {
                mShopButton_.SetActive( false );
                string name = levelNoToLevelName_( Common.Const.cShopOpenLevelIndex );
                Common.Const.LevelState state = SaveDataMgr.Instance.getLevelState( name );
-               if( (int)state >= (int)Common.Const.LevelState.Cleared ) {
+               if( (int)state >= (int)Common.Const.LevelState.Cleared1 ) {
                     pushDialogQueue_( DialogType.OpenShop );
                     // Starting the wait at -1 delays the shop dialog; the button pops in once the
                     // wait reaches -0.5 and the dialog follows past 0.2.
@@ -217,7 +217,7 @@ public class MapMgr : MonoBehaviour {
                          // button returns to the title.
                          if( mDialogType_[0] == DialogType.None && result == DialogMgr.Result.ClickAlt1Btn ) {
                               SceneMgr.Instance.transitScene( "Title" , false , false );
-                         } else if( mDialogType_[0] == DialogType.PlayLevel && result == DialogMgr.Result.ClickDecBtn ) {
+                         } else if( mDialogType_[0] == DialogType.PlayLevel && result == DialogMgr.Result.ClickLvInfoPlay ) {
                               loadLevel_( mSelectedLevelName_ , mSelectedLevelNo_ );
                          } else if( mDialogType_[0] == DialogType.LoginBonus ) {
                               // The coin amount is read from the count before it is incremented,

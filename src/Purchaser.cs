@@ -247,3 +247,12 @@ public class Purchaser : MonoBehaviour, IStoreListener
         Debug.Log("Purchase deferred: " + item.definition.id);
     }
 }
+
+//ストア商品：並びはPurchaser.nonConsumableProductIDsと同じ
+public enum EStoreProduct
+{
+	maximizeLife,
+	maximizeShuriken,
+	noAds,
+	Num
+}

@@ -251,9 +251,9 @@ public class SaveDataMgr : MonoBehaviour {
 				continue;
 			}
 			var state = getLevelState(keyValue.Key);
-			if (state >= Const.LevelState.Blue) {
-				// Blue is worth 1 star, and each state above it adds one more.
-				starNum += (((int)state) - (int)Const.LevelState.Blue + 1);
+			if (state >= Const.LevelState.Cleared1) {
+				// Cleared1 is worth 1 star, and each state above it adds one more.
+				starNum += (((int)state) - (int)Const.LevelState.Cleared1 + 1);
 			}
 		}
 		return starNum;

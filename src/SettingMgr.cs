@@ -122,7 +122,7 @@ public class SettingMgr : MonoBehaviour
                         : chara == Character.Sword ? 81
                         : 101 // Character.Gun
                         ;
-                    isOpened = SaveDataMgr.Instance.getLevelState(Common.Const.cLevelName[levelNameIndex]) >= SaveDataMgr.LevelState.Cleared;
+                    isOpened = SaveDataMgr.Instance.getLevelState(Common.Const.cLevelName[levelNameIndex]) >= Common.Const.LevelState.Cleared1;
                     break;
             }
 

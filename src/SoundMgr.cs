@@ -131,12 +131,13 @@ public class SoundMgr : MonoBehaviour {
 			"strike1",
 			"decision15",
 			"wind2",
-			"hyun1"
+			"hyun1",
+			"lalalala"
 		};
 		//mSeAudioClips_に配列の要素分の空の場所を作る
-		mSeAudioClips_ = new AudioClip[(int)Common.Const.SE.Num];
+		mSeAudioClips_ = new AudioClip[(int)Common.Const.SE.Max];
 		//Resourcesフォルダにある音源ファイルの参照を
-		for (int i=0; i < (int)Common.Const.SE.Num; i++) {
+		for (int i=0; i < (int)Common.Const.SE.Max; i++) {
 			//Resourcesフォルダの
 			mSeAudioClips_ [i] = Resources.Load ("Sounds/SE/" + SENames [i]) as AudioClip;
 			//mSeAudioClips_[i]がnullかどうかを比較nullならログ出力
@@ -153,10 +154,10 @@ public class SoundMgr : MonoBehaviour {
 			"Sorao_FL4_1_plot"
 		};
 		//BGM用の配列を要素の数で生成
-		mIntroLoopBgm_ = new IntroloopAudio[(int)Common.Const.BGM.Num];
+		mIntroLoopBgm_ = new IntroloopAudio[(int)Common.Const.BGM.Max];
 		
 		//要素の数分回して
-		for(int i = 0; i < (int)Common.Const.BGM.Num; i++) {
+		for(int i = 0; i < (int)Common.Const.BGM.Max; i++) {
 			//配列に音楽ファイルの実体を格納する
 			mIntroLoopBgm_[i] = Resources.Load<IntroloopAudio> ("Sounds/BGM/" + bgmNames[i]);
 			

@@ -181,6 +181,8 @@ namespace Common
             PrologueBlink,  // リズミカル
             PrologueWind,   // 風
             PrologueFall,   // 落下
+            // Game: Player (easter egg)
+            Lalalala,
 
             // Count
             Max,            // 種類数

@@ -1,0 +1,126 @@
+// Stand-in for Unity's UI (UnityEngine.UI): plain components holding their fields. Nothing is
+// drawn; a button's click is the host calling the handler that the scene would have wired.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class RectTransform : Transform
+	{
+		public Vector2 sizeDelta;
+		public Vector2 anchoredPosition;
+		public Vector2 anchorMin, anchorMax, pivot = new Vector2(0.5f, 0.5f);
+		public Rect rect { get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); } }
+	}
+}
+
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+	public delegate void UnityAction<T0>(T0 arg0);
+
+	public class UnityEvent
+	{
+		readonly List<UnityAction> listeners = new List<UnityAction>();
+		public void AddListener(UnityAction call) { listeners.Add(call); }
+		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
+		public void RemoveAllListeners() { listeners.Clear(); }
+		public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
+	}
+
+	public class UnityEvent<T0>
+	{
+		readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+		public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
+		public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
+		public void RemoveAllListeners() { listeners.Clear(); }
+		public void Invoke(T0 arg) { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg); }
+	}
+}
+
+namespace UnityEngine.EventSystems
+{
+	public class UIBehaviour : MonoBehaviour
+	{
+		protected virtual void Awake() { }
+		protected virtual void OnEnable() { }
+		protected virtual void Start() { }
+		protected virtual void OnDisable() { }
+		protected virtual void OnDestroy() { }
+	}
+}
+
+namespace UnityEngine.UI
+{
+	using UnityEngine.Events;
+
+	public class VertexHelper
+	{
+		public int currentVertCount { get { return 0; } }
+		public void Clear() { }
+	}
+
+	public class Graphic : UnityEngine.EventSystems.UIBehaviour
+	{
+		public Color color = Color.white;
+		public bool raycastTarget = true;
+		public Material material;
+		public RectTransform rectTransform { get { return transform as RectTransform; } }
+		protected virtual void OnPopulateMesh(VertexHelper vh) { vh.Clear(); }
+		public virtual void SetAllDirty() { }
+	}
+
+	public class MaskableGraphic : Graphic { }
+
+	public class Text : MaskableGraphic
+	{
+		public string text = "";
+		public int fontSize = 14;
+	}
+
+	public class Image : MaskableGraphic
+	{
+		public Sprite sprite;
+		public float fillAmount = 1f;
+	}
+
+	public class Selectable : UnityEngine.EventSystems.UIBehaviour
+	{
+		protected enum SelectionState { Normal, Highlighted, Pressed, Selected, Disabled }
+		public bool interactable = true;
+		public Graphic targetGraphic;
+		public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
+		/// <summary>The engine's call on a change of look; the base does nothing visible.</summary>
+		protected virtual void DoStateTransition(SelectionState state, bool instant) { }
+		/// <summary>Host-side: the pointer goes down or up on this control.</summary>
+		public void SimulatePress(bool pressed)
+		{
+			DoStateTransition(!interactable ? SelectionState.Disabled : pressed ? SelectionState.Pressed : SelectionState.Normal, true);
+		}
+	}
+
+	public class Button : Selectable
+	{
+		public class ButtonClickedEvent : UnityEvent { }
+		public ButtonClickedEvent onClick = new ButtonClickedEvent();
+	}
+
+	public class Slider : Selectable
+	{
+		public class SliderEvent : UnityEvent<float> { }
+		public float minValue, maxValue = 1f;
+		public SliderEvent onValueChanged = new SliderEvent();
+		float current;
+		public float value
+		{
+			get { return current; }
+			set
+			{
+				float v = Mathf.Clamp(value, minValue, maxValue);
+				if (v == current) return;
+				current = v;
+				onValueChanged.Invoke(v);
+			}
+		}
+	}
+}

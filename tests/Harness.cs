@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The scripts share static state (singletons, Common.Static, Config.Language).
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Does the engine's part for a test: a fresh engine, PlayerPrefs in a folder of the test's own,
+/// and the objects that a scene of the game holds, created as the engine does on a scene load.
+/// </summary>
+public abstract class SceneTest : IDisposable
+{
+	readonly string prefsFolder = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N"));
+
+	protected SceneTest()
+	{
+		EngineLoop.Reset();
+		EngineLoop.SceneBuilder = null;
+		PlayerPrefs.Folder = prefsFolder;
+		UnityEngine.Debug.isDebugBuild = false;
+		Application.platform = RuntimePlatform.Android;
+		ELDETEC.Config.ChangeLanguage(SystemLanguage.English);
+		Common.Static.SelectedLevelNo = 1;
+		Common.Static.GivenReward = Common.Const.Reward.None;
+	}
+
+	public virtual void Dispose()
+	{
+		EngineLoop.Reset();
+		if (Directory.Exists(prefsFolder)) Directory.Delete(prefsFolder, true);
+	}
+
+	/// <summary>A new object, under parent when given, with the components named.</summary>
+	protected static GameObject Obj(string name, GameObject parent, params Type[] components)
+	{
+		var go = new GameObject(name);
+		if (parent != null) go.transform.SetParent(parent.transform, false);
+		foreach (Type t in components) go.AddComponent(t);
+		return go;
+	}
+
+	/// <summary>An object with a UI Text, under parent.</summary>
+	protected static UnityEngine.UI.Text Text(string name, GameObject parent, string text = "")
+	{
+		var t = Obj(name, parent, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+		t.text = text;
+		return t;
+	}
+
+	/// <summary>The persistent managers of the first scene: SingletonMgr and its children.</summary>
+	protected static void BootObjects()
+	{
+		GameObject mgr = Obj("SingletonMgr", null);
+		Obj("ConfigMgr", mgr, typeof(ConfigMgr));
+		Obj("SaveDataMgr", mgr, typeof(SaveDataMgr));
+		Obj("SceneMgr", mgr, typeof(SpriteRenderer), typeof(SceneMgr));
+		Obj("SoundMgr", mgr, typeof(SoundMgr));
+		Obj("Purchaser", mgr, typeof(Purchaser));
+		mgr.AddComponent<SingletonMgr>();
+	}
+
+	/// <summary>Loads a scene whose objects build makes, with the boot objects in it when the
+	/// game has not started yet.</summary>
+	protected static void Load(string scene, Action build)
+	{
+		EngineLoop.LoadScene(scene, () =>
+		{
+			if (UnityEngine.Object.FindObjectOfType<SingletonMgr>() == null) BootObjects();
+			build();
+		});
+	}
+
+	/// <summary>Steps frames until the active scene is <paramref name="scene"/>; fails after max frames.</summary>
+	protected static void StepUntilScene(string scene, int max = 300)
+	{
+		for (int i = 0; i < max && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != scene; i++) EngineLoop.Step();
+		Assert.Equal(scene, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+	}
+
+	/// <summary>A tap: the mouse goes down for a frame, then up.</summary>
+	protected static void Tap(Vector3 at)
+	{
+		Input.SetMousePosition(at);
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step();
+		Input.SetMouseButton(0, false);
+		EngineLoop.Step();
+	}
+}

@@ -120,8 +120,7 @@ namespace UnityEngine
 		internal static IEnumerable<GameObject> Roots() { return AllObjects().Where(g => g.transform.parent == null); }
 		internal static IEnumerable<Component> AllComponents(bool includeInactive)
 		{
-			return AllObjects().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.components)
-				.Where(c => includeInactive || !(c is Behaviour b) || b.enabled);
+			return AllObjects().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.components);
 		}
 
 		/// <summary>Runs build with Awake held back until every object it makes exists.</summary>

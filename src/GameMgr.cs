@@ -100,11 +100,11 @@ public class GameMgr : MonoBehaviour
             mPlayerScript_ = mPlayer_.GetComponent<Player>();
 
             bool visible = false;
-            // The bullet trajectory is shown when the level data asks for it, or when no reward
-            // from a rewarded video is active.
+            // The bullet trajectory is shown when the level data asks for it, or when the reward
+            // from a rewarded video is the visible trajectory.
             if (goMapCreator != null && goMapCreator.GetComponent<TMLLoad>().isBulletTrajectoryVisible()) {
                 visible = true;
-            } else if (Common.Static.GivenReward == Common.Const.Reward.None) {
+            } else if (Common.Static.GivenReward == Common.Const.Reward.TrajectoryVisible) {
                 visible = true;
             }
             mPlayerScript_.setBulletTrajectoryVisible(visible);
@@ -143,9 +143,9 @@ public class GameMgr : MonoBehaviour
         // Set "IsNoDamage flag" and "IsKillAll flag" and "time"
         mIsNoDamage_ = true;
         mIsKillAll_ = true;
-        // The run starts at this coin count. addCoin adds to it, and the clear screen animates and
+        // The run starts with no coins. addCoin adds to it, and the clear screen animates and
         // saves the total.
-        mCoinNum_ = 10000;
+        mCoinNum_ = 0;
         mBonusCoinNum_ = 0;
         mUICoinNum_ = 0;
         SetUICoinNum_(mUICoinNum_);

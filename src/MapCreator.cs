@@ -26,9 +26,7 @@ public class MapCreator : MonoBehaviour {
           GameObject bgObj = GameObject.Find("BG");
           bgObj.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>( "StageBG/" + tml.getBgName() );
 
-          // Both loops run to mWidth, so the grid is walked as square; a layer with more rows than
-          // columns loses its lower rows.
-          for( int v = 0; v < bg.mWidth; ++v ) {
+          for( int v = 0; v < bg.mHeight; ++v ) {
                for( int u = 0; u < bg.mWidth; ++u ) {
                     int chipNo = bg.get( u, v );
                     if( chipNo >= 0 ) {
@@ -45,7 +43,7 @@ public class MapCreator : MonoBehaviour {
                     }
                }
           }
-          for( int v = 0; v < terrain.mWidth; ++v ) {
+          for( int v = 0; v < terrain.mHeight; ++v ) {
                for( int u = 0; u < terrain.mWidth; ++u ) {
                     int chipNo = terrain.get( u, v );
                     if( chipNo >= 0 ) {

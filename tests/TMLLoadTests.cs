@@ -1,0 +1,77 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class TMLLoadTests : LevelFileTest
+{
+	static int[] Cells(TMLLoad.LayerData layer)
+	{
+		return Enumerable.Range(0, layer.mWidth * layer.mHeight).Select(i => layer.get(i % layer.mWidth, i / layer.mWidth)).ToArray();
+	}
+
+	[Fact]
+	public void ALevelFileIsReadIntoLayersCharactersAndDialogs()
+	{
+		UseLevel("test_parse", @"<map width=""3"" height=""2"">
+<properties>
+<property name=""DialogImg0"" value=""Img_A""/>
+<property name=""DialogExpText0"" value=""exp_a""/>
+<property name=""DialogBtnText0"" value=""btn_a""/>
+<property name=""DialogExpText1"" value=""exp_b""/>
+<property name=""DialogImg2"" value=""Img_C""/>
+<property name=""BulletTrajectory"" value=""true""/>
+<property name=""BgName"" value=""StageBgFar_03""/>
+</properties>
+<tileset firstgid=""5"" name=""BG""/>
+<tileset firstgid=""101"" name=""Character""/>
+<layer name=""背景"" width=""3"" height=""2""><data encoding=""csv"">
+37,0,38,
+0,70,0
+</data></layer>
+<layer name=""地形"" width=""3"" height=""2""><data encoding=""csv"">
+0,0,0,
+5,3,22
+</data></layer>
+<objectgroup>
+<object gid=""102"" x=""64"" y=""96""><properties><property name=""Wait"" value=""1.5""/></properties></object>
+<object gid=""101"" x=""0"" y=""32""/>
+</objectgroup>
+</map>");
+		var tml = new GameObject("MapCreator").AddComponent<TMLLoad>();
+		tml.loadLevel("test_parse");
+
+		Assert.Equal(new[] { 0, -1, 1, -1, 33, -1 }, Cells(tml.getBgData()));
+		Assert.Equal(new[] { -1, -1, -1, 0, -1, 17 }, Cells(tml.getTerrainData()));
+		TMLLoad.ObjectData chars = tml.getCharData();
+		Assert.Equal(2, chars.mNum);
+		Assert.Equal(new object[] { 1, 64, 96, 1.5f }, new object[] { chars.getType(0), chars.getPosX(0), chars.getPosY(0), chars.getWait(0) });
+		Assert.Equal(new object[] { 0, 0, 32, 0f }, new object[] { chars.getType(1), chars.getPosX(1), chars.getPosY(1), chars.getWait(1) });
+
+		TMLLoad.DialogData dialogs = tml.getDialogData();
+		Assert.True(dialogs.isExistData(0));
+		Assert.Equal(new[] { "Img_A", "exp_a", "btn_a" }, new[] { dialogs.getImgName(0), dialogs.getExpText(0), dialogs.getBtnText(0) });
+		Assert.False(dialogs.isExistData(1));
+		Assert.True(dialogs.isExistData(2));
+		Assert.Equal("Img_C", dialogs.getImgName(2));
+		Assert.True(tml.isBulletTrajectoryVisible());
+		Assert.Equal("StageBgFar_03", tml.getBgName());
+	}
+
+	[Fact]
+	public void EveryLevelHasAFileThatLoadsAndIsInTheSaveData()
+	{
+		Load("Map", () => { });
+		var tml = new GameObject("MapCreator").AddComponent<TMLLoad>();
+		foreach (string name in Common.Const.cLevelName)
+		{
+			if (name == string.Empty) tml.loadLevel(0);
+			else tml.loadLevel(name);
+			TMLLoad.LayerData terrain = tml.getTerrainData();
+			Assert.Equal(0, terrain.get(0, terrain.mHeight - 1));
+			Assert.Equal(1, tml.getCharData().mNum);
+			Assert.False(tml.getDialogData().isExistData(0));
+			Assert.Equal("StageBgFar_00", tml.getBgName());
+			Assert.True(name == string.Empty || SaveDataMgr.Instance.isExistLevel(name), name);
+		}
+	}
+}

@@ -233,8 +233,11 @@ public class MapMgr : MonoBehaviour {
                               SoundMgr.Instance.playSE( Common.Const.SE.ShopPurchase , 1.0f );
                          }
 
-                         // Every dialog result pops the head, whatever button was pressed.
-                         popDialogQueue_();
+                         // Every queued dialog's result pops the head, whatever button was pressed;
+                         // the pause dialog is not queued, so its result pops nothing.
+                         if( mDialogType_[0] != DialogType.None ) {
+                              popDialogQueue_();
+                         }
                     }
                } else {
                     bool isPauseDown = Input.GetKeyDown( KeyCode.Escape );

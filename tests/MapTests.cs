@@ -1,0 +1,247 @@
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class MapTests : SceneTest
+{
+	DialogMgr dialog;
+
+	/// <summary>Makes the children on a path under parent that don't exist yet; the last gets the components.</summary>
+	static GameObject Make(GameObject parent, string path, params Type[] components)
+	{
+		foreach (string part in path.Split('/'))
+		{
+			Transform t = parent.transform.Find(part);
+			parent = t != null ? t.gameObject : Obj(part, parent);
+		}
+		foreach (Type c in components) parent.AddComponent(c);
+		return parent;
+	}
+
+	/// <summary>The Map scene's objects: 21 level circles, the gate to world 1 behind level 20, the
+	/// background, the player marker, the shop button, the coin and stamina UI and the dialogs.</summary>
+	void BuildMap(int needStarNum)
+	{
+		Obj("Main Camera", null, typeof(Camera)).tag = "MainCamera";
+		GameObject circles = Obj("MapCircle", null);
+		for (int no = 1; no <= 21; no++)
+		{
+			GameObject c = Obj("MapCircle_" + no, circles, typeof(CircleCollider2D), typeof(Animator), typeof(MapCircle));
+			c.transform.position = new Vector3((no % 5) * 2 - 4, (no / 5) * 2 - 4, 0);
+			Make(c, "Num", typeof(TextMesh));
+			c.GetComponent<MapCircle>().LevelNo = no;
+		}
+		GameObject gate = Make(Obj("Gate", null), "Gate_0", typeof(BoxCollider2D), typeof(Animator));
+		gate.transform.position = new Vector3(6, 4, 0);
+		Make(gate, "Num", typeof(TextMesh));
+		Make(gate, "Balloon_00");
+		Gate g = gate.AddComponent<Gate>();
+		g.LockingLevelNo = 20;
+		g.UnlockedWorldIndex = 1;
+		g.NeedStarNum = needStarNum;
+		Obj("MapBG", null, typeof(MapBG));
+		Make(Obj("Player", null, typeof(MapPlayer)), "PlayerSprite", typeof(Animator));
+		Make(Obj("ShopButton", null), "ShopBalloon", typeof(ShopBalloon)).SetActive(false);
+		Make(Obj("BackButtonCanvas", null), "Button");
+		GameObject coin = Obj("UICoin", null, typeof(UICoin));
+		foreach (string t in new[] { "CoinNum", "CoinNumS" }) Text(t, coin);
+		GameObject stamina = Obj("UIStamina", null, typeof(UIStamina));
+		foreach (string t in new[] { "StaminaNum", "StaminaNumS", "StaminaRecoveryTime", "StaminaRecoveryTimeS" }) Text(t, stamina);
+		Make(stamina, "Image", typeof(Image));
+
+		GameObject d = Obj("DialogMgr", null);
+		d.SetActive(false);
+		dialog = d.AddComponent<DialogMgr>();
+		dialog.LvInfoPanel = Panel(d, "LvInfoPanel", "WorldText", "LevelText", "DevLevelNameText", "Video/RewardText");
+		foreach (string p in new[] { "Stars/Star_00/Star_01", "Stars/Star_10/Star_11", "Stars/Star_20/Star_21", "Video/VideoButton", "LvInfoPlayButton" }) Make(dialog.LvInfoPanel, p);
+		dialog.Alt1Panel = Panel(d, "Alt1Panel", "Text", "Alt1Button/Content/Text", "LoginBonus/Text");
+		dialog.ImgPanel = Panel(d, "ImgPanel", "Text", "ImgButton/Content/Text");
+		Make(dialog.ImgPanel, "Image", typeof(Image));
+		dialog.RetryPanel = Panel(d, "RetryPanel", "Text");
+		Make(dialog.RetryPanel, "VideoButton");
+		dialog.NoStaminaPanel = Panel(d, "NoStaminaPanel", "Text");
+		Make(dialog.NoStaminaPanel, "NoStaminaOkButton");
+		Make(dialog.NoStaminaPanel, "VideoButton");
+		Obj("MapMgr", null).AddComponent<MapMgr>().mDialogMgr = d;
+	}
+
+	static GameObject Panel(GameObject dialogObj, string name, params string[] texts)
+	{
+		GameObject panel = Make(dialogObj, name);
+		foreach (string t in texts) Make(panel, t, typeof(Text));
+		return panel;
+	}
+
+	/// <summary>Starts the game on a blank Title, lets prepare set the save data, then goes to the Map.</summary>
+	void EnterMap(Action prepare, int needStarNum = 60)
+	{
+		Load("Title", () => Obj("AdListener", null, typeof(ELDETEC.AdListener)));
+		if (prepare != null) prepare();
+		EngineLoop.SceneBuilder = name => { if (name == "Map") BuildMap(needStarNum); };
+		SceneMgr.Instance.transitScene("Map", false, false);
+		StepUntilScene("Map");
+		EngineLoop.Step(6);
+	}
+
+	static void TapAt(string name)
+	{
+		Tap(Camera.main.WorldToScreenPoint(GameObject.Find(name).transform.position));
+	}
+
+	static string TextOf(GameObject panel, string path)
+	{
+		return panel.transform.Find(path).GetComponent<Text>().text;
+	}
+
+	/// <summary>Steps until the dialog is shown; fails after 60 frames.</summary>
+	void StepUntilDialog()
+	{
+		for (int i = 0; i < 60 && !dialog.gameObject.activeSelf; i++) EngineLoop.Step();
+		Assert.True(dialog.gameObject.activeSelf);
+	}
+
+	/// <summary>The save data of a player who won't get the login bonus now.</summary>
+	static void NoLoginBonus()
+	{
+		SaveDataMgr.Instance.updateNextLoginBonusTime();
+	}
+
+	/// <summary>Levels 1 to 20 cleared with three stars each: 60 stars, world 0 done.</summary>
+	static void FirstWorldCleared()
+	{
+		NoLoginBonus();
+		SaveDataMgr.Instance.openShop();
+		for (int no = 1; no <= 20; no++) SaveDataMgr.Instance.setLevelState(Common.Const.cLevelName[no], Common.Const.LevelState.Cleared3);
+	}
+
+	static void PressEscape()
+	{
+		Input.SetKey(KeyCode.Escape, true);
+		EngineLoop.Step();
+		Input.SetKey(KeyCode.Escape, false);
+		EngineLoop.Step(2);
+	}
+
+	[Fact]
+	public void ChoosingALevelAndPlayingItSpendsStaminaAndLoadsTheGame()
+	{
+		EnterMap(NoLoginBonus);
+		TapAt("MapCircle_1");
+		StepUntilDialog();
+		Assert.True(dialog.LvInfoPanel.activeSelf);
+		Assert.Equal("Level 1", TextOf(dialog.LvInfoPanel, "LevelText"));
+
+		dialog.onClickLvInfoPlay();
+		StepUntilScene("Game");
+		Assert.Equal(Common.Const.cStaminaMax - 1, SaveDataMgr.Instance.getStaminaNum());
+		Assert.Equal(1, Common.Static.SelectedLevelNo);
+		Assert.True(PlayerPrefs.HasKey("NextStaminaFullTime"));
+	}
+
+	[Fact]
+	public void TheLoginBonusGivesTheCoinsOfItsCountAndIsNotDueAgainUntilItsTime()
+	{
+		EnterMap(() => SaveDataMgr.Instance.LoginBonusCount = 3);
+		StepUntilDialog();
+		Assert.Equal("×50", TextOf(dialog.Alt1Panel, "LoginBonus/Text"));
+		dialog.onClickAlt1C();
+		EngineLoop.Step(10);
+		Assert.Equal(50, SaveDataMgr.Instance.CoinNum);
+		Assert.Equal("50", GameObject.Find("CoinNum").GetComponent<Text>().text);
+		Assert.Equal(4, PlayerPrefs.GetInt("LoginBonusCount"));
+
+		SceneMgr.Instance.transitScene("Map", false, false);
+		StepUntilScene("Map");
+		EngineLoop.Step(30);
+		Assert.False(dialog.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void AGateOpensItsWorldWithEnoughStarsAndTheMapShowsItAfterTheInterlude()
+	{
+		EnterMap(FirstWorldCleared, 60);
+		Assert.Equal(GameObject.Find("Gate_0").transform.position + new Vector3(1, -1, 0), GameObject.Find("Player").transform.position);
+		TapAt("Gate_0");
+		StepUntilScene("Interlude");
+		Assert.Equal(1, PlayerPrefs.GetInt("OpenedWorldIndex"));
+		EngineLoop.Step(6);
+
+		SceneMgr.Instance.transitScene("Map", false, false);
+		StepUntilScene("Map");
+		StepUntilDialog();
+		Assert.Equal("The next world is open!", TextOf(dialog.ImgPanel, "Text"));
+		Assert.Equal(GameObject.Find("MapCircle_21").transform.position, GameObject.Find("Player").transform.position);
+		dialog.onClickImg();
+		EngineLoop.Step(10);
+
+		// A swipe down scrolls the background to world 1.
+		Input.SetMousePosition(new Vector3(500, 300, 0));
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step();
+		Input.SetMousePosition(new Vector3(500, 100, 0));
+		EngineLoop.Step(2);
+		Input.SetMouseButton(0, false);
+		EngineLoop.Step(100);
+		Assert.Equal(-14f, GameObject.Find("MapBG").transform.position.y);
+	}
+
+	[Fact]
+	public void AGateWithTooFewStarsSaysItsWorldCantOpen()
+	{
+		EnterMap(FirstWorldCleared, 61);
+		TapAt("Gate_0");
+		StepUntilDialog();
+		Assert.Equal("Not enough stars to open this world", TextOf(dialog.Alt1Panel, "Text"));
+		Assert.Equal(0, SaveDataMgr.Instance.OpenedWorldIndex);
+		Assert.Equal("Map", SceneManager.GetActiveScene().name);
+	}
+
+	[Fact]
+	public void WithNoStaminaTheRewardedVideoGivesAStamina()
+	{
+		AdNetwork.RewardedVideo.WatchToEnd = true;
+		EnterMap(() =>
+		{
+			NoLoginBonus();
+			for (int i = 0; i < Common.Const.cStaminaMax; i++) SaveDataMgr.Instance.decStamina();
+		});
+		GameObject stamina = GameObject.Find("UIStamina");
+		Assert.Equal("0", TextOf(stamina, "StaminaNum"));
+		Assert.Matches(@"^\[1[45]:\d\d\]$", TextOf(stamina, "StaminaRecoveryTime"));
+		TapAt("MapCircle_1");
+		StepUntilDialog();
+		Assert.Equal("Not enough stamina", TextOf(dialog.NoStaminaPanel, "Text"));
+		dialog.onClickVideo();
+		EngineLoop.Step(2);
+		Assert.Equal("1", TextOf(stamina, "StaminaNum"));
+
+		StepUntilDialog();
+		Assert.Equal("Stamina restored", TextOf(dialog.NoStaminaPanel, "Text"));
+		dialog.onClickNoStaminaOk();
+		EngineLoop.Step(10);
+		TapAt("MapCircle_1");
+		StepUntilDialog();
+		Assert.True(dialog.LvInfoPanel.activeSelf);
+	}
+
+	[Fact]
+	public void ThePauseDialogClosesBackToTheMapOrGoesToTheTitle()
+	{
+		EnterMap(NoLoginBonus);
+		PressEscape();
+		Assert.Equal("Back to the title?", TextOf(dialog.Alt1Panel, "Text"));
+		PressEscape();
+		Assert.False(dialog.gameObject.activeSelf);
+		TapAt("MapCircle_1");
+		StepUntilDialog();
+		Assert.True(dialog.LvInfoPanel.activeSelf);
+		dialog.onClickClose();
+		EngineLoop.Step(2);
+
+		GameObject.Find("MapMgr").GetComponent<MapMgr>().onClickPauseButton();
+		dialog.onClickAlt1C();
+		StepUntilScene("Title");
+	}
+}

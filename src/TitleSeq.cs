@@ -12,6 +12,7 @@ public class TitleSeq : MonoBehaviour
 
 	bool mIsTapped_;
 	int mTappedFrame_;
+	GameObject mInstText_;
 
 
 	// Start is called before the first frame update
@@ -74,6 +75,8 @@ public class TitleSeq : MonoBehaviour
 	void OnEnable()
 	{
 		mIsTapped_ = false;
-		GameObject.Find( "InstText" ).SetActive( true );
+		// Kept from the first call: Find skips the prompt while a press before the pause hides it.
+		if( mInstText_ == null ) mInstText_ = GameObject.Find( "InstText" );
+		mInstText_.SetActive( true );
 	}
 }

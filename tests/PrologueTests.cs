@@ -41,8 +41,9 @@ public class PrologueTests : SceneTest
 		EngineLoop.Step(30);
 		Tap(Vector3.zero);
 		Input.SetKey(KeyCode.Escape, true);
-		EngineLoop.Step(2);
+		EngineLoop.Step();
 		Input.SetKey(KeyCode.Escape, false);
+		EngineLoop.Step(10);
 		Assert.Equal("Prologue", SceneManager.GetActiveScene().name);
 
 		StepUntilScene("Map", 800);

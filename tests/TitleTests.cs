@@ -89,6 +89,7 @@ public class TitleTests : SceneTest
 		EngineLoop.Step();
 		Press(KeyCode.Escape);
 		Assert.True(dialog.gameObject.activeSelf);
+		Assert.Equal("Quit the game?", dialog.Alt1Panel.transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text);
 		Assert.Equal(0f, Time.timeScale);
 		Assert.False(titleSeq.enabled);
 

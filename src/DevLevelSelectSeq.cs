@@ -228,6 +228,9 @@ public class DevLevelSelectSeq : MonoBehaviour {
 	
 	//プレイヤーのチャージスピードをいじくるメソッドです
 	public void devAddPlayerBulletChargeSpeedLv(int add){
+		SaveDataMgr.Instance.addPlayerBulletChargeLv(add);
+		//結果をゲームオブジェクトに格納
+		devUpdatePlayerBulletChargeSpeedLv_ ();
 	}
 	
 	//プレイヤーの所持金額をいじくるメソッドです

@@ -12,8 +12,8 @@ public class SaveDataMgr : MonoBehaviour {
 	Dictionary<string, Const.LevelState> mLevelStateDic_;
 	int mPlayerBulletNumLv_, mCoinNum_, mPlayerHeartNumLv_ = 1;
 	/// <summary>
-	/// This level is never loaded, saved or reset here, so it always stays at half the max, rounded
-	/// down.
+	/// This level is never loaded, saved or reset here: it starts at half the max, rounded down,
+	/// and only addPlayerBulletChargeLv (the developer level select) changes it.
 	/// </summary>
 	int mPlayerBulletChargeLv_ = Const.cPlayerBulletChargeLvMax / 2;
 	bool mIs1stPlay_ = true, mIsShopOpen_, mIsHeartMaxPurchased_, mIsBulletMaxPurchased_, mIsStaminaInf_, mIsAdsDisable_;
@@ -217,6 +217,9 @@ public class SaveDataMgr : MonoBehaviour {
 	}
 	public void addPlayerHeartNumLv(int add) {
 		mPlayerHeartNumLv_ = Mathf.Clamp(mPlayerHeartNumLv_ + add, 0, Const.cPlayerHeartNumLvMax);
+	}
+	public void addPlayerBulletChargeLv(int add) {
+		mPlayerBulletChargeLv_ = Mathf.Clamp(mPlayerBulletChargeLv_ + add, 0, Const.cPlayerBulletChargeLvMax);
 	}
 	public void addCoinNum(int add) {
 		mCoinNum_ = Mathf.Clamp(mCoinNum_ + add, 0, Const.cCoinMax);

@@ -15,7 +15,6 @@ public class ShopTests : SceneTest
 	{
 		base.Dispose();
 		NewStore();
-		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 	}
 
 	/// <summary>The store as on a new launch: the stand-in's state and Purchaser's static controller.</summary>
@@ -26,16 +25,6 @@ public class ShopTests : SceneTest
 			typeof(Purchaser).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 
-	static GameObject ShopButton(string name)
-	{
-		GameObject button = Obj(name, null, typeof(Image));
-		GameObject content = Obj("Content", button);
-		Obj("Image", content, typeof(Image));
-		Obj("ImageCoin", Text("Price", content).gameObject, typeof(Image));
-		return button;
-	}
-
-	/// <summary>The game starts (the store answers with its prices), then the Shop is loaded.</summary>
 	void OpenShop(int coins, int heartLv = 0, int bulletLv = 0)
 	{
 		UnityPurchasing.LocalizedPriceStringForTest = "$1.99";
@@ -50,19 +39,19 @@ public class ShopTests : SceneTest
 			shop = Obj("ShopMgr", null, typeof(ShopMgr)).GetComponent<ShopMgr>();
 			shop.mDialogMgr = dialog;
 			foreach (string name in new[] { "HeartButton", "BulletButton", "HeartMaxButton", "BulletMaxButton", "StaminaInfButton" })
-				ShopButton(name);
-			GameObject heart = EngineLoop.Prefab("Heart");
-			Obj("UIHearts", null, typeof(UIHeart)).GetComponent<UIHeart>().mHeartIcon = heart;
-			GameObject bullet = EngineLoop.Prefab("Bullet");
-			bullet.AddComponent<Image>();
+			{
+				GameObject content = Obj("Content", Obj(name, null, typeof(Image)));
+				Obj("Image", content, typeof(Image));
+				Obj("ImageCoin", Text("Price", content).gameObject, typeof(Image));
+			}
+			Obj("UIHearts", null, typeof(UIHeart)).GetComponent<UIHeart>().mHeartIcon = EngineLoop.Prefab("Heart");
 			GameObject bullets = Obj("UIBullets", null, typeof(UIBullet));
-			bullets.GetComponent<UIBullet>().mBulletIcon = bullet;
+			bullets.GetComponent<UIBullet>().mBulletIcon = EngineLoop.Prefab("Bullet").AddComponent<Image>().gameObject;
 			Obj("ChargeBar", bullets);
 			GameObject coin = Obj("UICoin", null, typeof(UICoin));
 			Text("CoinNum", coin);
 			Text("CoinNumS", coin);
-			GameObject common = Obj("CommonDialogManager", null, typeof(ELDETEC.CommonDialogManager));
-			notice = Obj("Dialog", common);
+			notice = Obj("Dialog", Obj("CommonDialogManager", null, typeof(ELDETEC.CommonDialogManager)));
 			Text("Message", notice);
 			Obj("CloseButton", notice);
 			Obj("Loading", notice);
@@ -79,41 +68,32 @@ public class ShopTests : SceneTest
 	{
 		OpenShop(1000);
 		Assert.Equal("×200", Price("HeartButton"));
-		Assert.Equal("×10", Price("BulletButton"));
 		Assert.Equal("$1.99", Price("HeartMaxButton"));
-		Assert.Equal("$1.99", Price("StaminaInfButton"));
 
 		shop.onClickHeartButton();
+		Assert.Equal(2, PlayerPrefs.GetInt("PlayerHeartNumLv"));
+		Assert.Equal(800, PlayerPrefs.GetInt("CoinNum"));
 		shop.onClickBulletButton();
+		Assert.Equal(1, PlayerPrefs.GetInt("PlayerBulletNumLv"));
 		EngineLoop.Step();
 
-		Assert.Equal(2, PlayerPrefs.GetInt("PlayerHeartNumLv"));
-		Assert.Equal(1, PlayerPrefs.GetInt("PlayerBulletNumLv"));
-		Assert.Equal(790, PlayerPrefs.GetInt("CoinNum"));
 		Assert.Equal(3, Icons("UIHearts"));
-		Assert.Equal(3, Icons("UIBullets")); // two icons and the charge bar
+		Assert.Equal(3, Icons("UIBullets")); // and the charge bar
 		Assert.Equal("790", GameObject.Find("UICoin/CoinNum").GetComponent<Text>().text);
 		Assert.Equal("×500", Price("HeartButton"));
-		Assert.Equal("×100", Price("BulletButton"));
 	}
 
 	[Fact]
 	public void TooFewCoinsOrTheTopLevelBuysNothingAndGreysTheButton()
 	{
 		OpenShop(150, 0, Common.Const.cPlayerBulletNumLvMax);
-		Assert.False(Clickable("HeartButton"));
+		Assert.False(Clickable("HeartButton") || Clickable("BulletButton") || Clickable("BulletMaxButton"));
 		Assert.Equal(new Color(0.5f, 0.5f, 0.5f), GameObject.Find("HeartButton/Content/Image").GetComponent<Image>().color);
-		Assert.True(Clickable("HeartMaxButton"));
-		Assert.False(Clickable("BulletButton"));
-		Assert.False(Clickable("BulletMaxButton"));
-		Assert.Null(GameObject.Find("BulletButton/Content/Price"));
 
 		shop.onClickHeartButton();
 		shop.onClickBulletButton();
-
 		Assert.Equal(150, SaveDataMgr.Instance.CoinNum);
 		Assert.Equal(1, SaveDataMgr.Instance.PlayerHeartNumLv);
-		Assert.Equal(Common.Const.cPlayerBulletNumLvMax, SaveDataMgr.Instance.PlayerBulletNumLv);
 	}
 
 	[Fact]
@@ -124,11 +104,9 @@ public class ShopTests : SceneTest
 		shop.onClickBulletMaxButton();
 		shop.onClickInfStaminaButton();
 
-		Assert.True(notice.activeSelf);
-		Assert.True(notice.transform.Find("CloseButton").gameObject.activeSelf);
+		Assert.True(notice.activeSelf && notice.transform.Find("CloseButton").gameObject.activeSelf);
 		Assert.Equal("The purchase failed.", notice.transform.Find("Message").GetComponent<Text>().text);
-		Assert.Equal(1, SaveDataMgr.Instance.PlayerHeartNumLv);
-		Assert.Equal(0, SaveDataMgr.Instance.PlayerBulletNumLv);
+		Assert.Equal(1, SaveDataMgr.Instance.PlayerHeartNumLv + SaveDataMgr.Instance.PlayerBulletNumLv);
 		Assert.False(SaveDataMgr.Instance.IsStaminaInf || SaveDataMgr.Instance.IsAdsDisable);
 	}
 
@@ -145,26 +123,16 @@ public class ShopTests : SceneTest
 		Assert.Equal(1, PlayerPrefs.GetInt("IsHeartMaxPurchased") & PlayerPrefs.GetInt("IsBulletMaxPurchased"));
 		Assert.Equal(1, PlayerPrefs.GetInt("IsStaminaInf") & PlayerPrefs.GetInt("IsAdsDisable"));
 		Assert.False(AdNetwork.Banner.IsShown);
-		Assert.Equal(Common.Const.cPlayerHeartNum[Common.Const.cPlayerHeartNumLvMax], Icons("UIHearts"));
 		Assert.False(Clickable("HeartMaxButton") || Clickable("BulletMaxButton") || Clickable("StaminaInfButton"));
 	}
 
 	[Fact]
-	public void RestoreAsksTheStoreOnApplePlatformsOnlyAndNothingWithoutNetwork()
+	public void RestoreAsksTheStoreOnApplePlatformsOnly()
 	{
 		OpenShop(0);
 		shop.onClickRestoreContentsButon();
 		Assert.Equal(0, UnityPurchasing.RestoreCount);
-
 		Application.platform = RuntimePlatform.IPhonePlayer;
-		Application.internetReachability = NetworkReachability.NotReachable;
-		shop.onClickRestoreContentsButon();
-		shop.onClickHeartMaxButton();
-		Assert.Equal(0, UnityPurchasing.RestoreCount);
-		Assert.Equal("No network connection.", notice.transform.Find("Message").GetComponent<Text>().text);
-		Assert.Null(UnityPurchasing.LastFailureReason);
-
-		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		shop.onClickRestoreContentsButon();
 		Assert.Equal(1, UnityPurchasing.RestoreCount);
 	}

@@ -1,4 +1,3 @@
-using System.Reflection;
 using ELDETEC;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -7,13 +6,6 @@ using Xunit;
 
 public class EldetecTests : SceneTest
 {
-	public override void Dispose()
-	{
-		AdNetwork.RewardedVideo.WatchToEnd = true;
-		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-		base.Dispose();
-	}
-
 	/// <summary>The title scene's objects, with a Text holding a key as the scene's UI does.</summary>
 	Text LoadTitle()
 	{
@@ -56,13 +48,9 @@ public class EldetecTests : SceneTest
 		return dialog;
 	}
 
-	/// <summary>A fresh start of the store: the app's static store state as on launch, then the
-	/// shop scene's CommonDialogManager with its Dialog children.</summary>
+	/// <summary>The shop scene's CommonDialogManager with its Dialog children.</summary>
 	static GameObject LoadShopWithStoreDialog()
 	{
-		UnityPurchasing.Reset();
-		foreach (string field in new[] { "storeController", "storeExtensionProvider" })
-			typeof(Purchaser).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		GameObject dialog = null;
 		Load("Shop", () =>
 		{
@@ -114,7 +102,6 @@ public class EldetecTests : SceneTest
 	{
 		DialogMgr dialog = DialogWithAdListener();
 		int rewarded = 0;
-		AdNetwork.RewardedVideo.ShownCount = 0;
 
 		// Closed before the end: a cancel, and the dialog takes the next video click.
 		AdNetwork.RewardedVideo.WatchToEnd = false;
@@ -187,10 +174,8 @@ public class EldetecTests : SceneTest
 	[Fact]
 	public void AdListenerOfTheFirstSceneIsKeptAndShowsEveryThirdInterstitial()
 	{
-		AdNetwork.Banner.IsShown = false;
 		Load("Title", () => Obj("AdListener", null, typeof(AdListener)));
 		AdListener first = AdListener.Instance;
-		AdNetwork.Interstitial.ShownCount = 0;
 		EngineLoop.SceneBuilder = name => Obj("AdListener", null, typeof(AdListener));
 
 		foreach (string scene in new[] { "Map", "Game", "Map" })

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using Xunit;
 
 // The scripts share static state (singletons, Common.Static, Config.Language).
@@ -24,6 +26,15 @@ public abstract class SceneTest : IDisposable
 		ELDETEC.Config.ChangeLanguage(SystemLanguage.English);
 		Common.Static.SelectedLevelNo = 1;
 		Common.Static.GivenReward = Common.Const.Reward.None;
+		// A new launch: the store, the ad network and the network as the app first finds them.
+		UnityPurchasing.Reset();
+		foreach (string field in new[] { "storeController", "storeExtensionProvider" })
+			typeof(Purchaser).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		AdNetwork.RewardedVideo.ShownCount = 0;
+		AdNetwork.RewardedVideo.WatchToEnd = true;
+		AdNetwork.Interstitial.ShownCount = 0;
+		AdNetwork.Banner.IsShown = false;
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 	}
 
 	public virtual void Dispose()

@@ -201,7 +201,6 @@ public class MapTests : SceneTest
 	[Fact]
 	public void WithNoStaminaTheRewardedVideoGivesAStamina()
 	{
-		AdNetwork.RewardedVideo.WatchToEnd = true;
 		EnterMap(() =>
 		{
 			NoLoginBonus();

@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
@@ -8,22 +7,6 @@ public class ShopTests : SceneTest
 {
 	ShopMgr shop;
 	GameObject notice;
-
-	public ShopTests() { NewStore(); }
-
-	public override void Dispose()
-	{
-		base.Dispose();
-		NewStore();
-	}
-
-	/// <summary>The store as on a new launch: the stand-in's state and Purchaser's static controller.</summary>
-	static void NewStore()
-	{
-		UnityPurchasing.Reset();
-		foreach (string field in new[] { "storeController", "storeExtensionProvider" })
-			typeof(Purchaser).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-	}
 
 	void OpenShop(int coins, int heartLv = 0, int bulletLv = 0)
 	{

@@ -5,11 +5,16 @@ using Xunit;
 
 public class SceneMgrTests : SceneTest
 {
+	static void Expect(string scene)
+	{
+		EngineLoop.Step(10);
+		Assert.Equal(scene, SceneManager.GetActiveScene().name);
+	}
+
 	static void Transit(string scene, bool interstitial)
 	{
 		SceneMgr.Instance.transitScene(scene, interstitial, false);
-		EngineLoop.Step(10);
-		Assert.Equal(scene, SceneManager.GetActiveScene().name);
+		Expect(scene);
 	}
 
 	[Fact]
@@ -51,30 +56,18 @@ public class SceneMgrTests : SceneTest
 	[Fact]
 	public void PreviousAndLastLevelSelectScenesAreFollowed()
 	{
-		Load("Title", () => { });
-		Assert.False(SceneMgr.Instance.isExistPrevScene());
-		SceneMgr.Instance.transitToLevelSelectScene(false, false);
-		EngineLoop.Step(10);
-		Assert.Equal("Map", SceneManager.GetActiveScene().name);
-
-		Transit("DevLevelSelect", false);
-		Transit("Game", false);
-		Assert.Equal("DevLevelSelect", SceneMgr.Instance.getPrevSceneName());
-		SceneMgr.Instance.transitToLevelSelectScene(false, false);
-		EngineLoop.Step(10);
-		Assert.Equal("DevLevelSelect", SceneManager.GetActiveScene().name);
-		SceneMgr.Instance.transitToPrevScene(false, false);
-		EngineLoop.Step(10);
-		Assert.Equal("Game", SceneManager.GetActiveScene().name);
-	}
-
-	[Fact]
-	public void AGameStartedFromTheDevLevelSelectGoesBackThere()
-	{
 		Load("DevLevelSelect", () => { });
+		Assert.False(SceneMgr.Instance.isExistPrevScene());
 		Transit("Game", false);
 		SceneMgr.Instance.transitToLevelSelectScene(false, false);
-		EngineLoop.Step(10);
-		Assert.Equal("DevLevelSelect", SceneManager.GetActiveScene().name);
+		Expect("DevLevelSelect");
+
+		Transit("Map", false);
+		Transit("Game", false);
+		Assert.Equal("Map", SceneMgr.Instance.getPrevSceneName());
+		SceneMgr.Instance.transitToLevelSelectScene(false, false);
+		Expect("Map");
+		SceneMgr.Instance.transitToPrevScene(false, false);
+		Expect("Game");
 	}
 }

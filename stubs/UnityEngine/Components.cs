@@ -180,10 +180,11 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Immediate-mode GUI: draws nothing.</summary>
+	/// <summary>Immediate-mode GUI: draws nothing; the host can read the last label's text.</summary>
 	public static class GUI
 	{
-		public static void Label(Rect position, string text) { }
+		public static string LastLabel;
+		public static void Label(Rect position, string text) { LastLabel = text; }
 		public static void Box(Rect position, string text) { }
 		public static bool Button(Rect position, string text) { return false; }
 	}

@@ -137,6 +137,18 @@ public class EldetecPartsTests : SceneTest
 	}
 
 	[Fact]
+	public void RaycastExtenderDrawsNothingButTakesRaycasts()
+	{
+		var mesh = new VertexHelper();
+		Obj("Plain", null, typeof(Image)).GetComponent<Image>().RebuildMesh(mesh);
+		Assert.Equal(4, mesh.currentVertCount);
+		var extender = Obj("Extender", null, typeof(ELDETEC.RaycastExtender)).GetComponent<ELDETEC.RaycastExtender>();
+		extender.RebuildMesh(mesh);
+		Assert.Equal(0, mesh.currentVertCount);
+		Assert.True(extender.raycastTarget);
+	}
+
+	[Fact]
 	public void TestWakenTranslatesTheSceneTexts()
 	{
 		Text text = null;

@@ -56,8 +56,10 @@ namespace UnityEngine.UI
 
 	public class VertexHelper
 	{
-		public int currentVertCount { get { return 0; } }
-		public void Clear() { }
+		readonly List<Vector3> vertices = new List<Vector3>();
+		public int currentVertCount { get { return vertices.Count; } }
+		public void AddVert(Vector3 position, Color color, Vector2 uv0) { vertices.Add(position); }
+		public void Clear() { vertices.Clear(); }
 	}
 
 	public class Graphic : UnityEngine.EventSystems.UIBehaviour
@@ -66,7 +68,18 @@ namespace UnityEngine.UI
 		public bool raycastTarget = true;
 		public Material material;
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
-		protected virtual void OnPopulateMesh(VertexHelper vh) { vh.Clear(); }
+		/// <summary>The base mesh: a quad over the rect.</summary>
+		protected virtual void OnPopulateMesh(VertexHelper vh)
+		{
+			vh.Clear();
+			Rect r = rectTransform != null ? rectTransform.rect : new Rect(0, 0, 0, 0);
+			vh.AddVert(new Vector3(r.x, r.y), color, Vector2.zero);
+			vh.AddVert(new Vector3(r.x, r.y + r.height), color, Vector2.zero);
+			vh.AddVert(new Vector3(r.x + r.width, r.y + r.height), color, Vector2.zero);
+			vh.AddVert(new Vector3(r.x + r.width, r.y), color, Vector2.zero);
+		}
+		/// <summary>Host-side: the engine's rebuild of this graphic's mesh.</summary>
+		public void RebuildMesh(VertexHelper vh) { OnPopulateMesh(vh); }
 		public virtual void SetAllDirty() { }
 	}
 

@@ -28,22 +28,8 @@ public class EldetecTests : SceneTest
 		Load("Map", () =>
 		{
 			Obj("AdListener", null, typeof(AdListener));
-			GameObject root = Obj("DialogMgr", null);
-			GameObject lvInfo = Obj("LvInfoPanel", root), retry = Obj("RetryPanel", root), noStamina = Obj("NoStaminaPanel", root);
-			GameObject video = Obj("Video", lvInfo);
-			Obj("VideoButton", video);
-			Text("RewardText", video);
-			Obj("VideoButton", retry);
-			Text("Text", retry);
-			Obj("VideoButton", noStamina);
-			Obj("NoStaminaOkButton", noStamina);
-			Text("Text", noStamina);
-			dialog = root.AddComponent<DialogMgr>();
-			dialog.LvInfoPanel = lvInfo;
-			dialog.RetryPanel = retry;
-			dialog.NoStaminaPanel = noStamina;
-			dialog.Alt1Panel = Obj("Alt1Panel", root);
-			dialog.ImgPanel = Obj("ImgPanel", root);
+			dialog = DialogObjects();
+			dialog.gameObject.SetActive(true);
 		});
 		return dialog;
 	}

@@ -60,6 +60,38 @@ public abstract class SceneTest : IDisposable
 		return t;
 	}
 
+	/// <summary>The object at path under root ("A/B"), made where missing, with the components named.</summary>
+	protected static GameObject Child(GameObject root, string path, params Type[] components)
+	{
+		foreach (string name in path.Split('/'))
+		{
+			Transform child = root.transform.Find(name);
+			root = child != null ? child.gameObject : Obj(name, root);
+		}
+		foreach (Type t in components) root.AddComponent(t);
+		return root;
+	}
+
+	/// <summary>The scenes' dialog, inactive: DialogMgr with its panels and every child that it looks up.</summary>
+	protected static DialogMgr DialogObjects()
+	{
+		GameObject root = Obj("DialogMgr", null);
+		root.SetActive(false);
+		DialogMgr dialog = root.AddComponent<DialogMgr>();
+		foreach (string panel in new[] { "LvInfoPanel", "Alt1Panel", "ImgPanel", "RetryPanel", "NoStaminaPanel" })
+			typeof(DialogMgr).GetField(panel).SetValue(dialog, Obj(panel, root));
+		foreach (string path in new[] { "LvInfoPanel/WorldText", "LvInfoPanel/LevelText", "LvInfoPanel/DevLevelNameText",
+			"LvInfoPanel/Video/RewardText", "Alt1Panel/Text", "Alt1Panel/Alt1Button/Content/Text", "Alt1Panel/LoginBonus/Text",
+			"ImgPanel/Text", "ImgPanel/ImgButton/Content/Text", "RetryPanel/Text", "NoStaminaPanel/Text" })
+			Child(root, path, typeof(UnityEngine.UI.Text));
+		foreach (string path in new[] { "LvInfoPanel/Stars/Star_00/Star_01", "LvInfoPanel/Stars/Star_10/Star_11",
+			"LvInfoPanel/Stars/Star_20/Star_21", "LvInfoPanel/Video/VideoButton", "LvInfoPanel/LvInfoPlayButton",
+			"RetryPanel/VideoButton", "NoStaminaPanel/VideoButton", "NoStaminaPanel/NoStaminaOkButton" })
+			Child(root, path);
+		Child(root, "ImgPanel/Image", typeof(UnityEngine.UI.Image));
+		return dialog;
+	}
+
 	/// <summary>The persistent managers of the first scene: SingletonMgr and its children.</summary>
 	protected static void BootObjects()
 	{

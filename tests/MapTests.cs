@@ -8,18 +8,6 @@ public class MapTests : SceneTest
 {
 	DialogMgr dialog;
 
-	/// <summary>Makes the children on a path under parent that don't exist yet; the last gets the components.</summary>
-	static GameObject Make(GameObject parent, string path, params Type[] components)
-	{
-		foreach (string part in path.Split('/'))
-		{
-			Transform t = parent.transform.Find(part);
-			parent = t != null ? t.gameObject : Obj(part, parent);
-		}
-		foreach (Type c in components) parent.AddComponent(c);
-		return parent;
-	}
-
 	/// <summary>The Map scene's objects: 21 level circles, the gate to world 1 behind level 20, the
 	/// background, the player marker, the shop button, the coin and stamina UI and the dialogs.</summary>
 	void BuildMap(int needStarNum)
@@ -30,48 +18,29 @@ public class MapTests : SceneTest
 		{
 			GameObject c = Obj("MapCircle_" + no, circles, typeof(CircleCollider2D), typeof(Animator), typeof(MapCircle));
 			c.transform.position = new Vector3((no % 5) * 2 - 4, (no / 5) * 2 - 4, 0);
-			Make(c, "Num", typeof(TextMesh));
+			Child(c, "Num", typeof(TextMesh));
 			c.GetComponent<MapCircle>().LevelNo = no;
 		}
-		GameObject gate = Make(Obj("Gate", null), "Gate_0", typeof(BoxCollider2D), typeof(Animator));
+		GameObject gate = Child(Obj("Gate", null), "Gate_0", typeof(BoxCollider2D), typeof(Animator));
 		gate.transform.position = new Vector3(6, 4, 0);
-		Make(gate, "Num", typeof(TextMesh));
-		Make(gate, "Balloon_00");
+		Child(gate, "Num", typeof(TextMesh));
+		Child(gate, "Balloon_00");
 		Gate g = gate.AddComponent<Gate>();
 		g.LockingLevelNo = 20;
 		g.UnlockedWorldIndex = 1;
 		g.NeedStarNum = needStarNum;
 		Obj("MapBG", null, typeof(MapBG));
-		Make(Obj("Player", null, typeof(MapPlayer)), "PlayerSprite", typeof(Animator));
-		Make(Obj("ShopButton", null), "ShopBalloon", typeof(ShopBalloon)).SetActive(false);
-		Make(Obj("BackButtonCanvas", null), "Button");
+		Child(Obj("Player", null, typeof(MapPlayer)), "PlayerSprite", typeof(Animator));
+		Child(Obj("ShopButton", null), "ShopBalloon", typeof(ShopBalloon)).SetActive(false);
+		Child(Obj("BackButtonCanvas", null), "Button");
 		GameObject coin = Obj("UICoin", null, typeof(UICoin));
 		foreach (string t in new[] { "CoinNum", "CoinNumS" }) Text(t, coin);
 		GameObject stamina = Obj("UIStamina", null, typeof(UIStamina));
 		foreach (string t in new[] { "StaminaNum", "StaminaNumS", "StaminaRecoveryTime", "StaminaRecoveryTimeS" }) Text(t, stamina);
-		Make(stamina, "Image", typeof(Image));
+		Child(stamina, "Image", typeof(Image));
 
-		GameObject d = Obj("DialogMgr", null);
-		d.SetActive(false);
-		dialog = d.AddComponent<DialogMgr>();
-		dialog.LvInfoPanel = Panel(d, "LvInfoPanel", "WorldText", "LevelText", "DevLevelNameText", "Video/RewardText");
-		foreach (string p in new[] { "Stars/Star_00/Star_01", "Stars/Star_10/Star_11", "Stars/Star_20/Star_21", "Video/VideoButton", "LvInfoPlayButton" }) Make(dialog.LvInfoPanel, p);
-		dialog.Alt1Panel = Panel(d, "Alt1Panel", "Text", "Alt1Button/Content/Text", "LoginBonus/Text");
-		dialog.ImgPanel = Panel(d, "ImgPanel", "Text", "ImgButton/Content/Text");
-		Make(dialog.ImgPanel, "Image", typeof(Image));
-		dialog.RetryPanel = Panel(d, "RetryPanel", "Text");
-		Make(dialog.RetryPanel, "VideoButton");
-		dialog.NoStaminaPanel = Panel(d, "NoStaminaPanel", "Text");
-		Make(dialog.NoStaminaPanel, "NoStaminaOkButton");
-		Make(dialog.NoStaminaPanel, "VideoButton");
-		Obj("MapMgr", null).AddComponent<MapMgr>().mDialogMgr = d;
-	}
-
-	static GameObject Panel(GameObject dialogObj, string name, params string[] texts)
-	{
-		GameObject panel = Make(dialogObj, name);
-		foreach (string t in texts) Make(panel, t, typeof(Text));
-		return panel;
+		dialog = DialogObjects();
+		Obj("MapMgr", null).AddComponent<MapMgr>().mDialogMgr = dialog.gameObject;
 	}
 
 	/// <summary>Starts the game on a blank Title, lets prepare set the save data, then goes to the Map.</summary>

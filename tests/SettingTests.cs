@@ -13,38 +13,23 @@ public class SettingTests : SceneTest
 		if (progress != null) progress();
 		Load("Setting", () =>
 		{
-			GameObject dialogObject = Obj("DialogMgr", null, typeof(DialogMgr));
-			dialog = dialogObject.GetComponent<DialogMgr>();
-			foreach (string panel in new[] { "LvInfoPanel", "Alt1Panel", "ImgPanel", "RetryPanel", "NoStaminaPanel" })
-				typeof(DialogMgr).GetField(panel).SetValue(dialog, Obj(panel, dialogObject));
-			Obj("LoginBonus", dialog.Alt1Panel);
-			Obj("Image", dialog.ImgPanel, typeof(Image));
-			foreach (string path in new[] { "Alt1Panel/Text", "Alt1Panel/Alt1Button/Content/Text", "ImgPanel/Text", "ImgPanel/ImgButton/Content/Text" })
-				Chain(dialogObject, path).AddComponent<Text>();
-			dialogObject.SetActive(false);
+			dialog = DialogObjects();
 			setting = Obj("SettingMgr", null, typeof(SettingMgr)).GetComponent<SettingMgr>();
-			setting.mDialogMgr = dialogObject;
+			setting.mDialogMgr = dialog.gameObject;
 			Obj("BgmVolSlider", null, typeof(Slider));
 			Obj("SeVolSlider", null, typeof(Slider));
 			GameObject canvas = Obj("PanelCanvas", null);
 			for (int i = 0; i < 16; i++)
 			{
-				GameObject image = Chain(canvas, "CharacterPanel/Panel/Mask/Content/" + (i < 8 ? "CharPanel" + i : "EnemPanel" + (i - 8)) + "/Image");
+				GameObject image = Child(canvas, "CharacterPanel/Panel/Mask/Content/" + (i < 8 ? "CharPanel" + i : "EnemPanel" + (i - 8)) + "/Image");
 				Obj("Image", image, typeof(Image)).transform.parent.gameObject.AddComponent<Image>();
 				Text("Text", image.transform.parent.gameObject, "name");
 			}
-			Chain(canvas, "StoryPanel/Panel/Mask/Content/ButtonPrologue").transform.parent.gameObject.AddComponent<RectTransform>();
-			for (int i = 1; i < 6; i++) Chain(canvas, "StoryPanel/Panel/Mask/Content/ButtonWorld" + i);
-			foreach (string panel in new[] { "CreditPanel", "CharacterPanel", "StoryPanel" }) Chain(canvas, panel).SetActive(false);
+			Child(canvas, "StoryPanel/Panel/Mask/Content/ButtonPrologue").transform.parent.gameObject.AddComponent<RectTransform>();
+			for (int i = 1; i < 6; i++) Child(canvas, "StoryPanel/Panel/Mask/Content/ButtonWorld" + i);
+			foreach (string panel in new[] { "CreditPanel", "CharacterPanel", "StoryPanel" }) Child(canvas, panel).SetActive(false);
 		});
 		EngineLoop.Step();
-	}
-
-	static GameObject Chain(GameObject root, string path)
-	{
-		foreach (string name in path.Split('/'))
-			root = root.transform.Find(name) != null ? root.transform.Find(name).gameObject : Obj(name, root);
-		return root;
 	}
 
 	/// <summary>A click on the dialog, and the frames until the scene has acted on it.</summary>

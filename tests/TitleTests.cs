@@ -12,18 +12,8 @@ public class TitleTests : SceneTest
 		Obj("Logo_Jp", null, typeof(UnityEngine.UI.Image));
 		Obj("Logo_En", null, typeof(UnityEngine.UI.Image));
 		Text("InstText", null);
-		GameObject dialogObj = Obj("DialogMgr", null);
-		dialog = dialogObj.AddComponent<DialogMgr>();
-		dialog.LvInfoPanel = Obj("LvInfoPanel", dialogObj);
-		dialog.Alt1Panel = Obj("Alt1Panel", dialogObj);
-		dialog.ImgPanel = Obj("ImgPanel", dialogObj);
-		dialog.RetryPanel = Obj("RetryPanel", dialogObj);
-		dialog.NoStaminaPanel = Obj("NoStaminaPanel", dialogObj);
-		Text("Text", dialog.Alt1Panel);
-		Text("Text", Obj("Content", Obj("Alt1Button", dialog.Alt1Panel)));
-		Obj("LoginBonus", dialog.Alt1Panel);
-		dialogObj.SetActive(false);
-		Obj("TitleMgr", null, typeof(TitleMgr)).GetComponent<TitleMgr>().mDialogMgr = dialogObj;
+		dialog = DialogObjects();
+		Obj("TitleMgr", null, typeof(TitleMgr)).GetComponent<TitleMgr>().mDialogMgr = dialog.gameObject;
 		Obj("TitleSeq", null, typeof(TitleSeq));
 	}
 

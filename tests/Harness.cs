@@ -122,6 +122,14 @@ public abstract class SceneTest : IDisposable
 		Assert.Equal(scene, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 	}
 
+	/// <summary>A key held for one frame, then let go.</summary>
+	protected static void Press(KeyCode key)
+	{
+		Input.SetKey(key, true);
+		EngineLoop.Step();
+		Input.SetKey(key, false);
+	}
+
 	/// <summary>A tap: the mouse goes down for a frame, then up.</summary>
 	protected static void Tap(Vector3 at)
 	{

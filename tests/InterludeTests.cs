@@ -54,9 +54,7 @@ public class InterludeTests : SceneTest
 		Assert.True(GameObject.Find("Bg00") == null);
 
 		Tap(Vector3.zero);
-		Input.SetKey(KeyCode.Escape, true);
-		EngineLoop.Step();
-		Input.SetKey(KeyCode.Escape, false);
+		Press(KeyCode.Escape);
 		EngineLoop.Step(10);
 		Assert.Equal("Interlude", SceneManager.GetActiveScene().name);
 		StepUntilScene("Map", 450);

@@ -87,9 +87,7 @@ public class MapTests : SceneTest
 
 	static void PressEscape()
 	{
-		Input.SetKey(KeyCode.Escape, true);
-		EngineLoop.Step();
-		Input.SetKey(KeyCode.Escape, false);
+		Press(KeyCode.Escape);
 		EngineLoop.Step(2);
 	}
 

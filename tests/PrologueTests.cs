@@ -40,9 +40,7 @@ public class PrologueTests : SceneTest
 		Load("Prologue", BuildPrologue);
 		EngineLoop.Step(30);
 		Tap(Vector3.zero);
-		Input.SetKey(KeyCode.Escape, true);
-		EngineLoop.Step();
-		Input.SetKey(KeyCode.Escape, false);
+		Press(KeyCode.Escape);
 		EngineLoop.Step(10);
 		Assert.Equal("Prologue", SceneManager.GetActiveScene().name);
 

@@ -117,10 +117,8 @@ public class SettingTests : SceneTest
 
 		setting.onClickCharacterButton();
 		Assert.True(Panel("CharacterPanel").activeSelf);
-		Input.SetKey(KeyCode.Escape, true);
-		EngineLoop.Step();
+		Press(KeyCode.Escape);
 		Assert.False(Panel("CharacterPanel").activeSelf);
-		Input.SetKey(KeyCode.Escape, false);
 		setting.onClickCreditButton();
 		setting.onClickStoryButton();
 		Assert.True(Panel("CreditPanel").activeSelf && !Panel("StoryPanel").activeSelf);

@@ -17,13 +17,6 @@ public class TitleTests : SceneTest
 		Obj("TitleSeq", null, typeof(TitleSeq));
 	}
 
-	static void Press(KeyCode key)
-	{
-		Input.SetKey(key, true);
-		EngineLoop.Step();
-		Input.SetKey(key, false);
-	}
-
 	[Fact]
 	public void FirstTapGoesToThePrologueAndALaterRunsTapToTheMap()
 	{

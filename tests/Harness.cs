@@ -92,25 +92,13 @@ public abstract class SceneTest : IDisposable
 		return dialog;
 	}
 
-	/// <summary>The persistent managers of the first scene: SingletonMgr and its children.</summary>
-	protected static void BootObjects()
-	{
-		GameObject mgr = Obj("SingletonMgr", null);
-		Obj("ConfigMgr", mgr, typeof(ConfigMgr));
-		Obj("SaveDataMgr", mgr, typeof(SaveDataMgr));
-		Obj("SceneMgr", mgr, typeof(SpriteRenderer), typeof(SceneMgr));
-		Obj("SoundMgr", mgr, typeof(SoundMgr));
-		Obj("Purchaser", mgr, typeof(Purchaser));
-		mgr.AddComponent<SingletonMgr>();
-	}
-
 	/// <summary>Loads a scene whose objects build makes, with the boot objects in it when the
 	/// game has not started yet.</summary>
 	protected static void Load(string scene, Action build)
 	{
 		EngineLoop.LoadScene(scene, () =>
 		{
-			if (UnityEngine.Object.FindObjectOfType<SingletonMgr>() == null) BootObjects();
+			if (UnityEngine.Object.FindObjectOfType<SingletonMgr>() == null) Program.BootObjects();
 			build();
 		});
 	}

@@ -14,7 +14,7 @@ public class HostTests : SceneTest
 		Console.SetOut(output);
 		try
 		{
-			System.Reflection.Assembly.Load("Host").EntryPoint.Invoke(null, new object[] { new[] { folder } });
+			Program.Main(new[] { folder });
 		}
 		finally
 		{

@@ -7,7 +7,7 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-static class Program
+public static class Program
 {
 	static GameObject Obj(string name, GameObject parent, params Type[] components)
 	{
@@ -17,20 +17,26 @@ static class Program
 		return go;
 	}
 
-	static void Main(string[] args)
+	/// <summary>The persistent managers of the first scene: SingletonMgr and its children.</summary>
+	public static void BootObjects()
+	{
+		GameObject mgr = Obj("SingletonMgr", null);
+		Obj("ConfigMgr", mgr, typeof(ConfigMgr));
+		Obj("SaveDataMgr", mgr, typeof(SaveDataMgr));
+		Obj("SceneMgr", mgr, typeof(SpriteRenderer), typeof(SceneMgr));
+		Obj("SoundMgr", mgr, typeof(SoundMgr));
+		Obj("Purchaser", mgr, typeof(Purchaser));
+		mgr.AddComponent<SingletonMgr>();
+	}
+
+	public static void Main(string[] args)
 	{
 		PlayerPrefs.Folder = Path.GetFullPath(args.Length > 0 ? args[0] : "save");
 		EngineLoop.SceneBuilder = name => Console.WriteLine("Scene loaded: " + name);
 
 		EngineLoop.LoadScene("Title", () =>
 		{
-			GameObject mgr = Obj("SingletonMgr", null);
-			Obj("ConfigMgr", mgr, typeof(ConfigMgr));
-			Obj("SaveDataMgr", mgr, typeof(SaveDataMgr));
-			Obj("SceneMgr", mgr, typeof(SpriteRenderer), typeof(SceneMgr));
-			Obj("SoundMgr", mgr, typeof(SoundMgr));
-			Obj("Purchaser", mgr, typeof(Purchaser));
-			mgr.AddComponent<SingletonMgr>();
+			BootObjects();
 			Obj("Logo_Jp", null, typeof(UnityEngine.UI.Image));
 			Obj("Logo_En", null, typeof(UnityEngine.UI.Image));
 			Obj("InstText", null, typeof(UnityEngine.UI.Text));

@@ -8,34 +8,24 @@ namespace UnityEngine
 {
 	public class Sprite : Object { }
 	public class AudioClip : Object { }
-	public class Material : Object { }
 
 	public class Renderer : Component
 	{
 		public bool enabled = true;
 		public int sortingOrder;
 		public string sortingLayerName = "Default";
-		public Material material;
 	}
 
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX, flipY;
 	}
 
 	public class LineRenderer : Renderer
 	{
 		public int positionCount;
-		public float startWidth, endWidth;
-		public Color startColor = Color.white, endColor = Color.white;
-		readonly Dictionary<int, Vector3> positions = new Dictionary<int, Vector3>();
-		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-		public Vector3 GetPosition(int index) { Vector3 p; return positions.TryGetValue(index, out p) ? p : Vector3.zero; }
 	}
-
-	public class MeshRenderer : Renderer { }
 
 	public class TextMesh : Component
 	{
@@ -74,11 +64,7 @@ namespace UnityEngine
 		}
 		public void SetTrigger(string name) { Triggers.Add(name); }
 		public void SetTrigger(int id) { Triggers.Add(id.ToString()); }
-		public void ResetTrigger(string name) { Triggers.Remove(name); }
 		public void SetFloat(string name, float value) { Floats[name] = value; }
-		public float GetFloat(string name) { float v; return Floats.TryGetValue(name, out v) ? v : 0f; }
-		public void SetBool(string name, bool value) { Floats[name] = value ? 1f : 0f; }
-		public void SetInteger(string name, int value) { Floats[name] = value; }
 		public void Play(string stateName) { Play(StringToHash(stateName), 0, 0f); }
 		public void Play(string stateName, int layer) { Play(StringToHash(stateName), layer, 0f); }
 		public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName), layer, normalizedTime); }
@@ -87,30 +73,19 @@ namespace UnityEngine
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { hash = state, time = stateTime }; }
 	}
 
-	public enum RigidbodyType2D { Dynamic, Kinematic, Static }
-	public enum ForceMode2D { Force, Impulse }
-
 	public class Rigidbody2D : Component
 	{
 		public Vector2 velocity;
 		public float gravityScale = 1f;
-		public float angularVelocity;
-		public float mass = 1f;
 		public bool isKinematic;
-		public bool simulated = true;
-		public RigidbodyType2D bodyType;
-		public void AddForce(Vector2 force) { AddForce(force, ForceMode2D.Force); }
-		public void AddForce(Vector2 force, ForceMode2D mode) { velocity += mode == ForceMode2D.Impulse ? force / mass : force * (Time.deltaTime / mass); }
 	}
 
 	public class Collider2D : Behaviour
 	{
-		public bool isTrigger;
 		public Vector2 offset;
 	}
-	public class BoxCollider2D : Collider2D { public Vector2 size = Vector2.one; }
+	public class BoxCollider2D : Collider2D { public Vector2 size = new Vector2(1, 1); }
 	public class CircleCollider2D : Collider2D { public float radius = 0.5f; }
-	public class PolygonCollider2D : Collider2D { }
 
 	/// <summary>What the host hands OnCollisionEnter2D: the other object.</summary>
 	public class Collision2D
@@ -131,7 +106,7 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1f;
 		public float pitch = 1f;
-		public bool loop, playOnAwake, mute;
+		public bool loop, playOnAwake;
 		/// <summary>Nothing is heard: a clip "plays" until the host stops it.</summary>
 		public bool isPlaying { get; private set; }
 		public readonly List<AudioClip> Played = new List<AudioClip>();
@@ -139,15 +114,12 @@ namespace UnityEngine
 		public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
 		public void PlayOneShot(AudioClip c, float volumeScale) { Played.Add(c); }
 		public void Stop() { isPlaying = false; }
-		public void Pause() { isPlaying = false; }
 	}
 
 	public class Camera : Behaviour
 	{
 		public float orthographicSize = 5f;
-		public bool orthographic = true;
 		public Rect rect = new Rect(0, 0, 1, 1);
-		public Color backgroundColor;
 
 		/// <summary>The first enabled camera tagged MainCamera.</summary>
 		public static Camera main
@@ -186,6 +158,5 @@ namespace UnityEngine
 		public static string LastLabel;
 		public static void Label(Rect position, string text) { LastLabel = text; }
 		public static void Box(Rect position, string text) { }
-		public static bool Button(Rect position, string text) { return false; }
 	}
 }

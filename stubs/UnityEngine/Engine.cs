@@ -17,22 +17,19 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float time { get; private set; }
-		public static float unscaledTime { get; private set; }
-		public static int frameCount { get { return EngineLoop.FrameCount; } }
 
 		internal static void Advance()
 		{
 			unscaledDeltaTime = captureFramerate > 0 ? 1f / captureFramerate : 1f / 60f;
 			deltaTime = unscaledDeltaTime * timeScale;
 			time += deltaTime;
-			unscaledTime += unscaledDeltaTime;
 		}
 
 		internal static void Reset()
 		{
 			timeScale = 1f;
 			captureFramerate = 0;
-			deltaTime = unscaledDeltaTime = time = unscaledTime = 0f;
+			deltaTime = unscaledDeltaTime = time = 0f;
 		}
 	}
 
@@ -50,7 +47,6 @@ namespace UnityEngine
 		/// <summary>What the scripts asked of the device, for the host to read.</summary>
 		public static readonly List<string> OpenedURLs = new List<string>();
 		public static bool QuitRequested { get; private set; }
-		public static string persistentDataPath { get { return PlayerPrefs.Folder; } }
 
 		public static void OpenURL(string url) { OpenedURLs.Add(url); }
 		public static void Quit() { QuitRequested = true; }
@@ -104,9 +100,7 @@ namespace UnityEngine
 		public static void SetMouseButton(int button, bool held) { mouse[button] = held; }
 		public static void SetKey(KeyCode key, bool held) { if (held) keys.Add(key); else keys.Remove(key); }
 
-		public static bool GetKey(KeyCode key) { return keysNow.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return keysNow.Contains(key) && !keysBefore.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return !keysNow.Contains(key) && keysBefore.Contains(key); }
 		public static bool GetMouseButton(int button) { return mouseNow[button]; }
 		public static bool GetMouseButtonDown(int button) { return mouseNow[button] && !mouseBefore[button]; }
 		public static bool GetMouseButtonUp(int button) { return !mouseNow[button] && mouseBefore[button]; }
@@ -193,7 +187,6 @@ namespace UnityEngine
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { string v; return Values.TryGetValue(key, out v) ? v : defaultValue; }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); }
 		public static void DeleteAll() { Values.Clear(); }
 
 		public static void Save()
@@ -208,7 +201,6 @@ namespace UnityEngine
 		readonly string content;
 		public TextAsset(string text) { content = text; }
 		public string text { get { return content; } }
-		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(content); } }
 	}
 
 	/// <summary>Assets are the files under the output's Resources folder, named by their path
@@ -236,7 +228,6 @@ namespace UnityEngine
 			if (!Directory.Exists(dir)) return new Object[0];
 			return Directory.GetFiles(dir).OrderBy(f => f, StringComparer.Ordinal).Select(Read).Where(a => a != null).ToArray();
 		}
-		public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path).OfType<T>().ToArray(); }
 
 		static Object Read(string file)
 		{

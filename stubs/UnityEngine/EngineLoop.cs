@@ -24,8 +24,6 @@ namespace UnityEngine
 		/// <summary>Builds the content of a scene that SceneManager.LoadScene loaded, by its name.</summary>
 		public static Action<string> SceneBuilder;
 
-		public static int FrameCount { get; private set; }
-
 		/// <summary>Forgets every object and resets time, input and the active scene.</summary>
 		public static void Reset()
 		{
@@ -36,7 +34,6 @@ namespace UnityEngine
 			pendingAwake.Clear();
 			deferDepth = 0;
 			pendingScene = null;
-			FrameCount = 0;
 			Time.Reset();
 			Input.Reset();
 			Application.Reset();
@@ -68,7 +65,6 @@ namespace UnityEngine
 
 		static void Frame()
 		{
-			FrameCount++;
 			Time.Advance();
 			Input.BeginFrame();
 			foreach (MonoBehaviour mb in Behaviours())
@@ -235,13 +231,10 @@ namespace UnityEngine
 			{
 				if (co.stopped || co.owner.destroyed || co.stack.Count == 0)
 				{
-					co.done = true;
 					coroutines.Remove(co);
 					return;
 				}
 				if (co.waitUntil > Time.time) return;
-				if (co.waitFor != null && !co.waitFor.done) return;
-				co.waitFor = null;
 				IEnumerator top = co.stack.Peek();
 				if (!top.MoveNext())
 				{
@@ -251,7 +244,6 @@ namespace UnityEngine
 				object current = top.Current;
 				if (current is WaitForSeconds w) { co.waitUntil = Time.time + w.seconds; return; }
 				if (current is IEnumerator nested) { co.stack.Push(nested); continue; }
-				if (current is Coroutine other) { co.waitFor = other; return; }
 				return;
 			}
 		}

@@ -1,6 +1,5 @@
 // Stand-in for Unity's UI (UnityEngine.UI): plain components holding their fields. Nothing is
 // drawn; a button's click is the host calling the handler that the scene would have wired.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,33 +7,8 @@ namespace UnityEngine
 	public class RectTransform : Transform
 	{
 		public Vector2 sizeDelta;
-		public Vector2 anchoredPosition;
-		public Vector2 anchorMin, anchorMax, pivot = new Vector2(0.5f, 0.5f);
+		public Vector2 pivot = new Vector2(0.5f, 0.5f);
 		public Rect rect { get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); } }
-	}
-}
-
-namespace UnityEngine.Events
-{
-	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
-
-	public class UnityEvent
-	{
-		readonly List<UnityAction> listeners = new List<UnityAction>();
-		public void AddListener(UnityAction call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
-		public void RemoveAllListeners() { listeners.Clear(); }
-		public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
-	}
-
-	public class UnityEvent<T0>
-	{
-		readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-		public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
-		public void RemoveAllListeners() { listeners.Clear(); }
-		public void Invoke(T0 arg) { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg); }
 	}
 }
 
@@ -52,8 +26,6 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.UI
 {
-	using UnityEngine.Events;
-
 	public class VertexHelper
 	{
 		readonly List<Vector3> vertices = new List<Vector3>();
@@ -66,7 +38,6 @@ namespace UnityEngine.UI
 	{
 		public Color color = Color.white;
 		public bool raycastTarget = true;
-		public Material material;
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
 		/// <summary>The base mesh: a quad over the rect.</summary>
 		protected virtual void OnPopulateMesh(VertexHelper vh)
@@ -80,21 +51,16 @@ namespace UnityEngine.UI
 		}
 		/// <summary>Host-side: the engine's rebuild of this graphic's mesh.</summary>
 		public void RebuildMesh(VertexHelper vh) { OnPopulateMesh(vh); }
-		public virtual void SetAllDirty() { }
 	}
 
-	public class MaskableGraphic : Graphic { }
-
-	public class Text : MaskableGraphic
+	public class Text : Graphic
 	{
 		public string text = "";
-		public int fontSize = 14;
 	}
 
-	public class Image : MaskableGraphic
+	public class Image : Graphic
 	{
 		public Sprite sprite;
-		public float fillAmount = 1f;
 	}
 
 	public class Selectable : UnityEngine.EventSystems.UIBehaviour
@@ -112,27 +78,18 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Button : Selectable
-	{
-		public class ButtonClickedEvent : UnityEvent { }
-		public ButtonClickedEvent onClick = new ButtonClickedEvent();
-	}
+	public class Button : Selectable { }
 
 	public class Slider : Selectable
 	{
-		public class SliderEvent : UnityEvent<float> { }
 		public float minValue, maxValue = 1f;
-		public SliderEvent onValueChanged = new SliderEvent();
 		float current;
 		public float value
 		{
 			get { return current; }
 			set
 			{
-				float v = Mathf.Clamp(value, minValue, maxValue);
-				if (v == current) return;
-				current = v;
-				onValueChanged.Invoke(v);
+				current = Mathf.Clamp(value, minValue, maxValue);
 			}
 		}
 	}

@@ -1,7 +1,7 @@
 // Stand-in for Introloop (IntroloopAudio, IntroloopPlayer; global namespace): only the members
 // src/SoundMgr.cs calls. No sound is made. The player records the track it was given, whether it is
-// playing, the volume applied from the track's Volume, and a running fade-out, so the host can read
-// them. A null IntroloopAudio (no sound assets ship) is accepted everywhere and never counts as playing.
+// playing and the volume applied from the track's Volume, so the host can read them; a fade-out
+// stops it at its end. A null IntroloopAudio is accepted everywhere and never counts as playing.
 using UnityEngine;
 
 // A BGM asset, loaded by Resources.Load<IntroloopAudio>(path).
@@ -35,31 +35,17 @@ public class IntroloopPlayer : MonoBehaviour
 	public IntroloopAudio CurrentAudio { get; private set; }
 	public bool IsPlaying { get; private set; }
 	public float AppliedVolume { get; private set; } = 1.0f;
-	public bool IsFading { get; private set; }
-	public float FadeDuration { get; private set; }
-	public float FadeElapsed { get; private set; }
-
-	// Volume heard now: the applied volume, lowered linearly while a fade-out runs; 0 when stopped.
-	public float OutputVolume
-	{
-		get
-		{
-			if (!IsPlaying)
-				return 0f;
-			if (!IsFading)
-				return AppliedVolume;
-			float left = 1f - FadeElapsed / FadeDuration;
-			return left > 0f ? AppliedVolume * left : 0f;
-		}
-	}
+	private bool isFading;
+	private float fadeDuration;
+	private float fadeElapsed;
 
 	public void Play(IntroloopAudio audio)
 	{
 		CurrentAudio = audio;
 		IsPlaying = audio != null;
-		IsFading = false;
-		FadeElapsed = 0f;
-		FadeDuration = 0f;
+		isFading = false;
+		fadeElapsed = 0f;
+		fadeDuration = 0f;
 		ApplyVolumeSettingToAllTracks();
 	}
 
@@ -67,9 +53,9 @@ public class IntroloopPlayer : MonoBehaviour
 	public void Stop()
 	{
 		IsPlaying = false;
-		IsFading = false;
-		FadeElapsed = 0f;
-		FadeDuration = 0f;
+		isFading = false;
+		fadeElapsed = 0f;
+		fadeDuration = 0f;
 	}
 
 	// Fades the playing track out over this many seconds, then stops; 0 or less stops at once.
@@ -82,9 +68,9 @@ public class IntroloopPlayer : MonoBehaviour
 			Stop();
 			return;
 		}
-		IsFading = true;
-		FadeElapsed = 0f;
-		FadeDuration = seconds;
+		isFading = true;
+		fadeElapsed = 0f;
+		fadeDuration = seconds;
 	}
 
 	// Applies the current track's Volume; with no track the last applied volume stays.
@@ -96,10 +82,10 @@ public class IntroloopPlayer : MonoBehaviour
 
 	void Update()
 	{
-		if (!IsFading)
+		if (!isFading)
 			return;
-		FadeElapsed += Time.unscaledDeltaTime;
-		if (FadeElapsed >= FadeDuration)
+		fadeElapsed += Time.unscaledDeltaTime;
+		if (fadeElapsed >= fadeDuration)
 			Stop();
 	}
 }

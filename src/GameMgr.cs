@@ -199,6 +199,12 @@ public class GameMgr : MonoBehaviour
 
     private void UpdateCleared_()
     {
+        // A shown button panel is the clear screen's run-once flag: once one is active, coming
+        // back from a dialog replays no step, gift, ad or save.
+        if (mButtonPanelAlt3_.activeInHierarchy || mButtonPanelAlt2_.activeInHierarchy || mButtonPanelAlt1_.activeInHierarchy) {
+            return;
+        }
+
         const float winWaitTime = 99.0f;
         float nextTimeWaitTime = winWaitTime;
 
@@ -314,12 +320,8 @@ public class GameMgr : MonoBehaviour
             }
         }
 
-        // The button panels double as a run-once flag. Once one is active, this block, and so the
-        // coin add and save, does not run again in this state.
-        if ((mCurGameTime_ >= nextTimeWaitTime + 0.5f) &&
-            mButtonPanelAlt3_.activeInHierarchy == false &&
-            mButtonPanelAlt2_.activeInHierarchy == false &&
-            mButtonPanelAlt1_.activeInHierarchy == false) {
+        // This block shows a button panel, so it and the coin add and save run once (see the top).
+        if (mCurGameTime_ >= nextTimeWaitTime + 0.5f) {
 
             // Going to the shop is required after a first clear of the shop-opening level or of
             // the last level of a world, which is any level number that is a multiple of
@@ -372,6 +374,11 @@ public class GameMgr : MonoBehaviour
 
     private void UpdateFailed_()
     {
+        // The shown button panel is the fail screen's run-once flag, as on the clear screen.
+        if (mButtonPanelAlt2_.activeInHierarchy) {
+            return;
+        }
+
         if (IsTimeJustPassed_(1.0f)) {
             mMsgFailed_.SetActive(true);
         }
@@ -384,7 +391,7 @@ public class GameMgr : MonoBehaviour
         }
 
         // The fail screen runs one-shot steps: the message at 1.0s, an ad at 1.5s, and at 2.0s the
-        // buttons and a save that marks the level as Played.
+        // buttons and a save that marks the level as Played. None runs again once the buttons show.
         if (IsTimeJustPassed_(2.0f)) {
             mButtonPanelAlt2_.SetActive(true);
 
@@ -582,7 +589,7 @@ public class GameMgr : MonoBehaviour
     /// <summary>
     /// True on exactly one frame: the frame where the state clock first reaches time. Because
     /// SetGameState_ zeroes both clocks, a check at 0 never fires, and each later mark fires at
-    /// most once per state.
+    /// most once each time a state is entered.
     /// </summary>
     private bool IsTimeJustPassed_(float time)
     {

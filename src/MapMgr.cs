@@ -31,8 +31,8 @@ public class MapMgr : MonoBehaviour {
           LoginBonus
      };
      /// <summary>
-     /// The queue holds at most four dialogs; pushDialogQueue_ does not check the bound, so a fifth
-     /// push throws.
+     /// The queue holds at most four dialogs. pushDialogQueue_ does not check the bound: Start queues
+     /// at most three, and a tap on a level or a gate queues one only while the queue is empty.
      /// </summary>
      private static readonly int cDialogQueueSize = 4;
      private DialogType[] mDialogType_ = new DialogType[cDialogQueueSize];
@@ -423,6 +423,11 @@ public class MapMgr : MonoBehaviour {
      /// available yet.
      /// </summary>
      public bool requestOpenWorld( int worldIndex , int needStarNum ) {
+          // Ignored while any dialog is queued, as requestLoadLevel ignores level taps.
+          if( mDialogType_[0] != DialogType.None ) {
+               return false;
+          }
+
           if( worldIndex < 0 ) {
                pushDialogQueue_( DialogType.WorldNotReady );
                return false;

@@ -166,6 +166,28 @@ public class MapTests : SceneTest
 	}
 
 	[Fact]
+	public void TapsOnAGateThatCantOpenQueueOneDialogAndALevelTapStillOpensItsDialog()
+	{
+		EnterMap(FirstWorldCleared, 61);
+		for (int tap = 0; tap < 3; tap++) TapAt("Gate_0");
+		for (int answer = 0; answer < 3; answer++)
+		{
+			StepUntilDialog();
+			dialog.onClickAlt1C();
+			for (int i = 0; i < 60 && dialog.gameObject.activeSelf; i++) EngineLoop.Step();
+			TapAt("Gate_0");
+			TapAt("Gate_0");
+		}
+		StepUntilDialog();
+		dialog.onClickAlt1C();
+		EngineLoop.Step(30);
+		Assert.False(dialog.gameObject.activeSelf);
+		TapAt("MapCircle_1");
+		StepUntilDialog();
+		Assert.True(dialog.LvInfoPanel.activeSelf);
+	}
+
+	[Fact]
 	public void WithNoStaminaTheRewardedVideoGivesAStamina()
 	{
 		EnterMap(() =>

@@ -95,7 +95,7 @@ public class PrologueMgr : MonoBehaviour {
         public void updateSpriteTransform(float cameraH)
         {
             // Objects at or above the camera, or more than 250 units below it (zoom ≤ 0.04), are
-            // hidden. Once hidden, an object is never made active again here.
+            // hidden; an object within that range is shown.
             float distZ = cameraH - mPos.y;
             if (distZ <= 0f)
             {
@@ -108,6 +108,7 @@ public class PrologueMgr : MonoBehaviour {
                 mGameObj.SetActive(false);
                 return;
             }
+            mGameObj.SetActive(true);
             Vector2 scale = mGameObj.transform.localScale;
             scale.x = scale.y = zoomRate * mDefaultScale;
             mGameObj.transform.localScale = scale;

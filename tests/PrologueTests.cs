@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -48,6 +49,21 @@ public class PrologueTests : SceneTest
 		Assert.False(SaveDataMgr.Instance.Is1stPlay);
 		PlayerPrefs.Folder = PlayerPrefs.Folder; // read back from the file
 		Assert.Equal(0, PlayerPrefs.GetInt("Is1stPlay", 1));
+	}
+
+	[Fact]
+	public void AFarCloudIsShownOnceTheFallingCameraComesWithinRange()
+	{
+		Load("Prologue", BuildPrologue);
+		Transform clouds = GameObject.Find("BG_03").transform;
+		EngineLoop.Step();
+		// Cloud 60 floats at height 700: out of range of the camera (1002.5) when the fall
+		// starts at 13.5 s, within it from about 16.75 s.
+		GameObject cloud = clouds.Cast<Transform>().ElementAt(60).gameObject;
+		while (Time.time < 14f) EngineLoop.Step();
+		Assert.False(cloud.activeSelf);
+		while (Time.time < 19f) EngineLoop.Step();
+		Assert.True(cloud.activeSelf);
 	}
 
 	[Fact]

@@ -68,12 +68,12 @@ public class InterludeMgr : MonoBehaviour
 
   private static int mWorldIndex_;
   /// <summary>
-  /// Static so the caller can set it before the scene loads. The upper clamp is Fellow.Max, one
-  /// past the last companion, so Start's lookups must tolerate that value.
+  /// Static so the caller can set it before the scene loads. The index is clamped to the
+  /// companions, first to last.
   /// </summary>
   public static void SetWorldIndex(int worldIndex)
   {
-    mWorldIndex_ = Mathf.Clamp(worldIndex, 0, (int)Fellow.Max);
+    mWorldIndex_ = Mathf.Clamp(worldIndex, 0, (int)Fellow.Max - 1);
   }
 
   // Use this for initialization

@@ -61,6 +61,15 @@ public class InterludeTests : SceneTest
 	}
 
 	[Fact]
+	public void AWorldIndexPastTheLastPlaysTheLastCompanion()
+	{
+		OpenFrom("Map", 9);
+		Assert.True(GameObject.Find("Tono") != null);
+		Assert.True(GameObject.Find("Bg04") != null);
+		StepUntilScene("Map", 450);
+	}
+
+	[Fact]
 	public void InADebugBuildATapSkipsItEvenFromTheMap()
 	{
 		UnityEngine.Debug.isDebugBuild = true;

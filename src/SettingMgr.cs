@@ -300,6 +300,16 @@ public class SettingMgr : MonoBehaviour
         if (mState_ != State.Wait)
             return;
 
+        saveVolume_();
+
+        SceneMgr.Instance.transitToLevelSelectScene(false, false);
+        SoundMgr.Instance.playSE(Common.Const.SE.DialogClick, 1.0f);
+
+        mState_ = State.TransitScene;
+    }
+
+    private void saveVolume_()
+    {
         // sound設定を保存
         if (mIsVolumeChanged_)
         {
@@ -307,11 +317,6 @@ public class SettingMgr : MonoBehaviour
             SaveDataMgr.Instance.SeMasterVolume = SoundMgr.Instance.SeMasterVolume;
             SaveDataMgr.Instance.save();
         }
-
-        SceneMgr.Instance.transitToLevelSelectScene(false, false);
-        SoundMgr.Instance.playSE(Common.Const.SE.DialogClick, 1.0f);
-
-        mState_ = State.TransitScene;
     }
 
     public void onClickTutorialButton()
@@ -412,6 +417,8 @@ public class SettingMgr : MonoBehaviour
 
     public void onClickViewStoryButton(int index)
     {
+        saveVolume_();
+
         if (index == 0)
         {
             // プロローグを見る

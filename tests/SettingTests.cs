@@ -130,14 +130,18 @@ public class SettingTests : SceneTest
 	}
 
 	[Fact]
-	public void StoryButtonReplaysThePrologueOrAnInterlude()
+	public void StoryButtonReplaysThePrologueOrAnInterludeAndKeepsTheVolumes()
 	{
 		OpenSetting();
+		GameObject.Find("BgmVolSlider").GetComponent<Slider>().value = 0.8f;
+		setting.onChangeBgmVolume();
 		setting.onClickViewStoryButton(0);
 		StepUntilScene("Prologue");
 		EngineLoop.Step(10);
 		OpenSetting();
 		setting.onClickViewStoryButton(2);
 		StepUntilScene("Interlude");
+		PlayerPrefs.Folder = PlayerPrefs.Folder; // a relaunch reads the save back from the file
+		Assert.Equal(0.8f, PlayerPrefs.GetFloat("BgmMasterVolume"));
 	}
 }

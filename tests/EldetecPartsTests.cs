@@ -60,12 +60,15 @@ public class EldetecPartsTests : SceneTest
 	}
 
 	[Fact]
-	public void AppStoreLinkOpensTheStorePageOfTheApp()
+	public void AppStoreLinkOpensTheStorePageOfTheAppOnEachPlatform()
 	{
 		var link = Obj("RateButton", null, typeof(AppStoreLinkController)).GetComponent<AppStoreLinkController>();
 		typeof(AppStoreLinkController).GetField("androidAppId", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(link, "com.example.game");
+		typeof(AppStoreLinkController).GetField("iOSAppId", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(link, "123456789");
 		link.OnClick();
-		Assert.Equal(new[] { "market://details?id=com.example.game" }, Application.OpenedURLs);
+		Application.platform = RuntimePlatform.IPhonePlayer;
+		link.OnClick();
+		Assert.Equal(new[] { "market://details?id=com.example.game", "itms-apps://itunes.apple.com/app/id123456789" }, Application.OpenedURLs);
 	}
 
 	[Fact]

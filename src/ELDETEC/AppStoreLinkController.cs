@@ -12,7 +12,14 @@ namespace ELDETEC
 
         public void OnClick()
         {
-            Application.OpenURL("market://details?id=" + androidAppId);
+            if (Application.platform == RuntimePlatform.IPhonePlayer)
+            {
+                Application.OpenURL("itms-apps://itunes.apple.com/app/id" + iOSAppId);
+            }
+            else
+            {
+                Application.OpenURL("market://details?id=" + androidAppId);
+            }
         }
     }
 }

@@ -24,7 +24,7 @@ public class EldetecPartsTests : SceneTest
 	}
 
 	[Fact]
-	public void TreeContainerAddsRemovesAndCounts()
+	public void TreeContainerAddsRemovesClearsAndCounts()
 	{
 		var root = new TreeContainer<string>("root");
 		TreeContainer<string> a = root.Add("a");
@@ -38,6 +38,13 @@ public class EldetecPartsTests : SceneTest
 		Assert.Equal(1, root.CountAllChildren);
 		Assert.False(root.Contains("b"));
 		Assert.True(b.IsRoot);
+
+		TreeContainer<string> d = root.Add("d");
+		d.Add("e");
+		root.Clear();
+		Assert.Equal(0, root.CountAllChildren);
+		Assert.False(root.Contains("d"));
+		Assert.True(d.IsRoot);
 	}
 
 	[Fact]

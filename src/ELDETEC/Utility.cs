@@ -224,10 +224,10 @@ namespace ELDETEC
                 clear(child);
 
                 child.parent = null;
-                // Only the child's own list is emptied, so the loop over node's list is not
-                // modified while iterating.
-                child.GetChildren().Clear();
             }
+            // clear(child) emptied each child's own list; node's own list is emptied after the
+            // loop, so the list being iterated is not modified.
+            node.GetChildren().Clear();
         }
 
         /// <summary>

@@ -162,7 +162,7 @@ namespace UnityEngine
 	public struct LayerMask
 	{
 		/// <summary>The project's layers, as its settings would name them; an unknown name is -1.</summary>
-		public static readonly List<string> Layers = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Player", "Enemy", "EnemyNoDamage" };
+		public static readonly List<string> Layers = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Player", "Enemy", "EnemyNoDamage", "PlayerNoDamage" };
 		public static int NameToLayer(string layerName) { return Layers.IndexOf(layerName); }
 	}
 }

@@ -71,16 +71,16 @@ public class EldetecTests : SceneTest
 			fader = Obj("Fader", null, typeof(Image), typeof(Fader)).GetComponent<Fader>();
 		});
 		Image image = fader.GetComponent<Image>();
-		bool covered = false;
-		float alphaAtComplete = -1f;
-		fader.Fade(0.5f, 1f).OnComplete(() => { covered = true; alphaAtComplete = image.color.a; });
-		for (int i = 0; i < 120 && !covered; i++) EngineLoop.Step();
-
-		Assert.Equal(1f, alphaAtComplete);
+		bool done = false, blockedAtComplete = true;
+		float alphaAtComplete = -1f, peak = 0f;
+		fader.Fade(0.5f, 1f).OnComplete(() => { done = true; alphaAtComplete = image.color.a; blockedAtComplete = image.raycastTarget; });
 		Assert.True(image.raycastTarget);
-		EngineLoop.Step(30);
-		Assert.Equal(0f, image.color.a);
-		Assert.False(image.raycastTarget);
+		for (int i = 0; i < 150 && !done; i++) { EngineLoop.Step(); peak = System.Math.Max(peak, image.color.a); }
+
+		// OnComplete's action runs once the fade has gone back out.
+		Assert.Equal(1f, peak);
+		Assert.Equal(0f, alphaAtComplete);
+		Assert.False(blockedAtComplete);
 	}
 
 	[Fact]

@@ -55,14 +55,14 @@ namespace ELDETEC
             image.TwFade(0.0f, fade_duration).OnComplete(()=>
             {
                 image.raycastTarget = false;
-             });
 
-            if (completeAction != null)
-            {
-                completeAction();
-                // Cleared so a registered callback runs once.
-                completeAction = null;
-            }
+                if (completeAction != null)
+                {
+                    completeAction();
+                    // Cleared so a registered callback runs once.
+                    completeAction = null;
+                }
+             });
         }
 
         public void Update()

@@ -82,8 +82,8 @@ public class ShopMgr : MonoBehaviour
     void Update ()
 	{
 		// The result is popped every frame even though it is not used, so a dialog result never
-		// lingers in the queue.
-		DialogMgr.Result dlgResult = mDialogMgrScript_.popResult();
+		// lingers in the queue; a shop with no dialog manager, which Start allows, has none to pop.
+		DialogMgr.Result dlgResult = ( mDialogMgrScript_ != null ) ? mDialogMgrScript_.popResult() : DialogMgr.Result.None;
 
 		switch( mState_ )
 		{

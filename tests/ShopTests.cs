@@ -8,7 +8,7 @@ public class ShopTests : SceneTest
 	ShopMgr shop;
 	GameObject notice;
 
-	void OpenShop(int coins, int heartLv = 0, int bulletLv = 0)
+	void OpenShop(int coins, int heartLv = 0, int bulletLv = 0, bool withDialog = true)
 	{
 		UnityPurchasing.LocalizedPriceStringForTest = "$1.99";
 		Load("Title", () => Obj("AdListener", null, typeof(ELDETEC.AdListener)));
@@ -20,7 +20,7 @@ public class ShopTests : SceneTest
 			GameObject dialog = Obj("DialogMgr", null, typeof(DialogMgr));
 			dialog.SetActive(false);
 			shop = Obj("ShopMgr", null, typeof(ShopMgr)).GetComponent<ShopMgr>();
-			shop.mDialogMgr = dialog;
+			if (withDialog) shop.mDialogMgr = dialog;
 			foreach (string name in new[] { "HeartButton", "BulletButton", "HeartMaxButton", "BulletMaxButton", "StaminaInfButton" })
 			{
 				GameObject content = Obj("Content", Obj(name, null, typeof(Image)));
@@ -123,7 +123,8 @@ public class ShopTests : SceneTest
 	[Fact]
 	public void BackKeyGoesToTheLastLevelSelectScene()
 	{
-		OpenShop(0);
+		// A shop with no dialog manager, which its Start allows.
+		OpenShop(0, withDialog: false);
 		Input.SetKey(KeyCode.Escape, true);
 		StepUntilScene("Map");
 	}

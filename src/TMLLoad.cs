@@ -388,10 +388,10 @@ public class TMLLoad : MonoBehaviour
 				}
 				else if( node.Name == "objectgroup" )
 				{
-					XmlNodeList nodeList = node.ChildNodes;
+					XmlNodeList nodeList = node.SelectNodes( "object" );
 					int num = nodeList.Count;
-					// Every child node is counted, including any that is not an object, so mNum
-					// can exceed the real object count. A second object group replaces the first.
+					// Only the object children are counted and read; the group's own properties are
+					// not. A second object group replaces the first.
 					mCharData_.create( num );
 					int i = 0;
 					foreach( XmlNode obj in nodeList )
@@ -411,7 +411,7 @@ public class TMLLoad : MonoBehaviour
 								{
 									if( prpNode.Name == "property" && prpNode.Attributes[ "name" ].Value == "Wait" )
 									{
-										wait = float.Parse( prpNode.Attributes[ "value" ].Value );
+										wait = float.Parse( prpNode.Attributes[ "value" ].Value, System.Globalization.CultureInfo.InvariantCulture );
 									}
 								}
 							}

@@ -33,12 +33,17 @@ public class TMLLoadTests : LevelFileTest
 5,3,22
 </data></layer>
 <objectgroup>
+<properties><property name=""Note"" value=""group""/></properties>
 <object gid=""102"" x=""64"" y=""96""><properties><property name=""Wait"" value=""1.5""/></properties></object>
 <object gid=""101"" x=""0"" y=""32""/>
 </objectgroup>
 </map>");
 		var tml = new GameObject("MapCreator").AddComponent<TMLLoad>();
-		tml.loadLevel("test_parse");
+		// On a device whose locale writes decimals with a comma, the file's 1.5 is still 1.5.
+		System.Globalization.CultureInfo locale = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try { tml.loadLevel("test_parse"); }
+		finally { System.Globalization.CultureInfo.CurrentCulture = locale; }
 
 		Assert.Equal(new[] { 0, -1, 1, -1, 33, -1 }, Cells(tml.getBgData()));
 		Assert.Equal(new[] { -1, -1, -1, 0, -1, 17 }, Cells(tml.getTerrainData()));

@@ -81,6 +81,12 @@ public class DialogMgr : MonoBehaviour
                     LvInfoPanel.transform.Find("Video").Find("RewardText").gameObject.SetActive(false);
                 }
             }
+            else
+            { // Cancelled: the video buttons that onClickVideo hid come back, so the video can be tried again.
+                LvInfoPanel.transform.Find("Video").Find("VideoButton").gameObject.SetActive(true);
+                RetryPanel.transform.Find("VideoButton").gameObject.SetActive(true);
+                NoStaminaPanel.transform.Find("VideoButton").gameObject.SetActive(true);
+            }
 
             mRewardResult_ = RewardResult.None;
         }

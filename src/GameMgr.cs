@@ -31,7 +31,7 @@ public class GameMgr : MonoBehaviour
     private DialogMgr mDialogMgrScript_;
 
     // Variable
-    private TMLLoad.DialogData mDialogData_;
+    private TMXLoad.DialogData mDialogData_;
     private GameObject mEnemyMgr_;
     private EnemyMgr mEnemyMgrScript_;
     private GameObject mPlayer_;
@@ -89,7 +89,7 @@ public class GameMgr : MonoBehaviour
 
         // Set variable.
         if (goMapCreator != null) {
-            mDialogData_ = goMapCreator.GetComponent<TMLLoad>().getDialogData();
+            mDialogData_ = goMapCreator.GetComponent<TMXLoad>().getDialogData();
         }
         mEnemyMgr_ = GameObject.Find("EnemyMgr");
         if (mEnemyMgr_ != null) {
@@ -102,7 +102,7 @@ public class GameMgr : MonoBehaviour
             bool visible = false;
             // The bullet trajectory is shown when the level data asks for it, or when the reward
             // from a rewarded video is the visible trajectory.
-            if (goMapCreator != null && goMapCreator.GetComponent<TMLLoad>().isBulletTrajectoryVisible()) {
+            if (goMapCreator != null && goMapCreator.GetComponent<TMXLoad>().isBulletTrajectoryVisible()) {
                 visible = true;
             } else if (Common.Static.GivenReward == Common.Const.Reward.TrajectoryVisible) {
                 visible = true;

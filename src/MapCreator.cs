@@ -10,21 +10,21 @@ public class MapCreator : MonoBehaviour {
 	void Start () {
           // Loads the selected level, then instantiates background chips, terrain or gimmick chips
           // and characters under the "Level" object.
-          TMLLoad tml = gameObject.GetComponent<TMLLoad>();
+          TMXLoad tmx = gameObject.GetComponent<TMXLoad>();
           string levelName = Common.Const.cLevelName[Common.Static.SelectedLevelNo];
           // An empty name falls back to loading level 0, so out-of-table names still produce a
           // stage.
           if(levelName != string.Empty) {
-               tml.loadLevel( levelName );
+               tmx.loadLevel( levelName );
           } else {
-               tml.loadLevel( 0 );
+               tmx.loadLevel( 0 );
           }
-          TMLLoad.LayerData bg = tml.getBgData();
-          TMLLoad.LayerData terrain = tml.getTerrainData();
-          TMLLoad.ObjectData obj = tml.getCharData();
+          TMXLoad.LayerData bg = tmx.getBgData();
+          TMXLoad.LayerData terrain = tmx.getTerrainData();
+          TMXLoad.ObjectData obj = tmx.getCharData();
 
           GameObject bgObj = GameObject.Find("BG");
-          bgObj.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>( "StageBG/" + tml.getBgName() );
+          bgObj.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>( "StageBG/" + tmx.getBgName() );
 
           for( int v = 0; v < bg.mHeight; ++v ) {
                for( int u = 0; u < bg.mWidth; ++u ) {

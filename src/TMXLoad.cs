@@ -3,7 +3,7 @@ using System.Xml;
 using UnityEngine;
 using ELDETEC;
 
-public class TMLLoad : MonoBehaviour
+public class TMXLoad : MonoBehaviour
 {
 	/// <summary>
 	/// Row-major tile grid; out-of-range reads give -1, the same value used for an empty tile, and

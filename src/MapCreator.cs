@@ -21,7 +21,7 @@ public class MapCreator : MonoBehaviour {
           }
           TMXLoad.LayerData bg = tmx.getBgData();
           TMXLoad.LayerData terrain = tmx.getTerrainData();
-          TMXLoad.ObjectData obj = tmx.getCharData();
+          TMXLoad.ObjectData charData = tmx.getCharData();
 
           GameObject bgObj = GameObject.Find("BG");
           bgObj.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>( "StageBG/" + tmx.getBgName() );
@@ -64,18 +64,18 @@ public class MapCreator : MonoBehaviour {
                     }
                }
           }
-          for( int i = 0; i < obj.mNum; ++i ) {
-               int type = obj.getType( i );
+          for( int i = 0; i < charData.mNum; ++i ) {
+               int type = charData.getType( i );
                Vector2 pos;
                // Object positions are in 32-pixel units from the top-left; x 64, y 96 becomes
                // (-8.0, 2.625).
-               pos.x = obj.getPosX(i) / 32.0f - 10.0f;
-               pos.y = -obj.getPosY(i) / 32.0f + 5.625f; // 微妙
+               pos.x = charData.getPosX(i) / 32.0f - 10.0f;
+               pos.y = -charData.getPosY(i) / 32.0f + 5.625f; // 微妙
                GameObject go = Instantiate( mCharChips[type] , pos , this.transform.rotation );
                go.transform.SetParent( GameObject.Find("Level" ).transform );
                EnemBase eb = go.GetComponent<EnemBase>();
                // Every character prefab must carry an EnemBase, or this line throws.
-               eb.setWait( obj.getWait(i) );
+               eb.setWait( charData.getWait(i) );
           }
 	}
 }

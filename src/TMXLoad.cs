@@ -389,10 +389,9 @@ public class TMXLoad : MonoBehaviour
 				else if( node.Name == "objectgroup" )
 				{
 					XmlNodeList nodeList = node.SelectNodes( "object" );
-					int num = nodeList.Count;
 					// Only the object children are counted and read; the group's own properties are
 					// not. A second object group replaces the first.
-					mCharData_.create( num );
+					mCharData_.create( nodeList.Count );
 					int i = 0;
 					foreach( XmlNode obj in nodeList )
 					{

@@ -14,7 +14,7 @@ public class ConfigMgr : MonoBehaviour
     {
         get
         {
-            return SingletonMonoBehaviour<SingletonMgr>.Instance.ConfigMgrInstance;
+            return SingletonMgr.Instance.ConfigMgrInstance;
         }
     }
 }

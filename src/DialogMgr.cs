@@ -380,9 +380,9 @@ public class DialogMgr : MonoBehaviour
 
         // 報酬付き動画を見る
         mRewardResult_ = RewardResult.None;
-        ELDETEC.SingletonMonoBehaviour<ELDETEC.AdListener>.Instance.userCallbackOnReward = rewardCallback_; // 完了コールバック
-        ELDETEC.SingletonMonoBehaviour<ELDETEC.AdListener>.Instance.userCallbackOnRewardClose = rewardClosedCallback_; // 閉じるコールバック
-        ELDETEC.SingletonMonoBehaviour<ELDETEC.AdListener>.Instance.ShowRewardBasedVideo();
+        ELDETEC.AdListener.Instance.userCallbackOnReward = rewardCallback_; // 完了コールバック
+        ELDETEC.AdListener.Instance.userCallbackOnRewardClose = rewardClosedCallback_; // 閉じるコールバック
+        ELDETEC.AdListener.Instance.ShowRewardBasedVideo();
 
         LvInfoPanel.transform.Find("Video").Find("VideoButton").gameObject.SetActive(false);
         RetryPanel.transform.Find("VideoButton").gameObject.SetActive(false);

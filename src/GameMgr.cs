@@ -315,8 +315,8 @@ public class GameMgr : MonoBehaviour
 
         // Show interstitial ad
         if (IsTimeJustPassed_(nextTimeWaitTime)) {
-            if (ELDETEC.SingletonMonoBehaviour<ELDETEC.AdListener>.Instance != null && !SaveDataMgr.Instance.IsAdsDisable) {
-                ELDETEC.SingletonMonoBehaviour<ELDETEC.AdListener>.Instance.ShowInterstitialByRate();
+            if (ELDETEC.AdListener.Instance != null && !SaveDataMgr.Instance.IsAdsDisable) {
+                ELDETEC.AdListener.Instance.ShowInterstitialByRate();
             }
         }
 
@@ -385,8 +385,8 @@ public class GameMgr : MonoBehaviour
 
         // Show interstitial ad
         if (IsTimeJustPassed_(1.5f)) {
-            if (ELDETEC.SingletonMonoBehaviour<ELDETEC.AdListener>.Instance != null && !SaveDataMgr.Instance.IsAdsDisable) {
-                ELDETEC.SingletonMonoBehaviour<ELDETEC.AdListener>.Instance.ShowInterstitialByRate();
+            if (ELDETEC.AdListener.Instance != null && !SaveDataMgr.Instance.IsAdsDisable) {
+                ELDETEC.AdListener.Instance.ShowInterstitialByRate();
             }
         }
 

@@ -127,7 +127,7 @@ public class SaveDataMgr : MonoBehaviour {
 	/// Resolved through the singleton manager, not a static field of this class.
 	/// </summary>
 	public static SaveDataMgr Instance {
-		get { return SingletonMonoBehaviour<SingletonMgr>.Instance.SaveDataMgrInstance; }
+		get { return SingletonMgr.Instance.SaveDataMgrInstance; }
 	}
 	public void save() {
 		foreach (KeyValuePair<string, Const.LevelState> keyValue in mLevelStateDic_) {

@@ -395,7 +395,7 @@ public class ShopMgr : MonoBehaviour
 
 		this.updatePrices_(); // 表示を更新
 
-		ELDETEC.SingletonMonoBehaviour<AdListener>.Instance.HideBanner();
+		AdListener.Instance.HideBanner();
 
 		// SE 再生
 		SoundMgr.Instance.playSE( Common.Const.SE.ShopPurchase );

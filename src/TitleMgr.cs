@@ -50,7 +50,7 @@ public class TitleMgr : MonoBehaviour
 		// Players who bought no ads get the banner hidden from the title screen on.
 		if( SaveDataMgr.Instance.IsAdsDisable )
 		{
-			ELDETEC.SingletonMonoBehaviour<AdListener>.Instance.HideBanner();
+			AdListener.Instance.HideBanner();
 		}
 
 		// ロゴの言語切り替え

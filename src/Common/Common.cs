@@ -279,7 +279,7 @@ namespace Common
          */
         public static bool isRewardBasedVideoAvailable()
         {
-            if (ELDETEC.SingletonMonoBehaviour<ELDETEC.AdListener>.Instance != null && ELDETEC.SingletonMonoBehaviour<ELDETEC.AdListener>.Instance.IsLoadedRewardBasedVideo())
+            if (ELDETEC.AdListener.Instance != null && ELDETEC.AdListener.Instance.IsLoadedRewardBasedVideo())
             {
                 return true;
             }

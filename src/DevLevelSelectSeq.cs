@@ -44,7 +44,7 @@ public class DevLevelSelectSeq : MonoBehaviour {
 				float posY = -60.0f - 70 * yIdx;
 
 				//レベルボタンを生成して
-				GameObject levelButton = (GameObject)Instantiate (mLevelButton);
+				GameObject levelButton = Instantiate (mLevelButton);
 				//親オブジェクトをセットして
 				levelButton.transform.SetParent (parent,false);
 

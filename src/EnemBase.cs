@@ -127,7 +127,7 @@ public abstract class EnemBase : MonoBehaviour {
 			// and 0.5 s.
 			for( int i = 0 ; i < mCoinNum ; ++i ) {
 				//敵の位置にコインを生成する
-				GameObject coin = (GameObject)Instantiate (mCoin, transform.position, Quaternion.identity);
+				GameObject coin = Instantiate (mCoin, transform.position, Quaternion.identity);
 				//コインごとに待ち時間をずらす
 				coin.GetComponent<Coin> ().setWait (0.25f * i);
 			}

@@ -40,7 +40,7 @@ public class EnemZakoShield : EnemBase
             // same place.
             Destroy(gameObject);
 
-            GameObject walkerObj = Instantiate(mWalker, transform.position, transform.rotation) as GameObject;
+            GameObject walkerObj = Instantiate(mWalker, transform.position, transform.rotation);
             EnemZakoWalker zakoWalker = walkerObj.GetComponent<EnemZakoWalker>();
             if(zakoWalker!=null)
             {

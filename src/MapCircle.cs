@@ -129,7 +129,7 @@ public class MapCircle : MonoBehaviour
             Common.Const.LevelState levelState = SaveDataMgr.Instance.getLevelState(levelName);
             if (levelState < Common.Const.LevelState.Cleared3)
             {
-              Common.Const.LevelState newState = (Common.Const.LevelState)(levelState + 1);
+              Common.Const.LevelState newState = levelState + 1;
               // From a state below Cleared1, this skips straight to Cleared1. Cleared3 then wraps
               // back to Opened on the next long press.
               if (newState < Common.Const.LevelState.Cleared1)

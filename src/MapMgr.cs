@@ -64,7 +64,7 @@ public class MapMgr : MonoBehaviour {
                }
                string name = levelNoToLevelName_( mc.LevelNo );
                Common.Const.LevelState state = SaveDataMgr.Instance.getLevelState( name );
-               if( (int)state >= (int)Common.Const.LevelState.Cleared1 ) {
+               if( state >= Common.Const.LevelState.Cleared1 ) {
                     mMaxClearedLevelNo_ = mc.LevelNo;
                }
           }
@@ -100,7 +100,7 @@ public class MapMgr : MonoBehaviour {
                mShopButton_.SetActive( false );
                string name = levelNoToLevelName_( Common.Const.cShopOpenLevelIndex );
                Common.Const.LevelState state = SaveDataMgr.Instance.getLevelState( name );
-               if( (int)state >= (int)Common.Const.LevelState.Cleared1 ) {
+               if( state >= Common.Const.LevelState.Cleared1 ) {
                     pushDialogQueue_( DialogType.OpenShop );
                     // Starting the wait at -1 delays the shop dialog; the button pops in once the
                     // wait reaches -0.5 and the dialog follows past 0.2.
@@ -119,7 +119,7 @@ public class MapMgr : MonoBehaviour {
           if( SaveDataMgr.Instance.isLoginBonusAvailable() ) {
                Common.Const.LevelState state = SaveDataMgr.Instance.getLevelState( Common.Const.cLevelName[1] );
                // The login bonus is offered only once level 1 is at least Opened.
-               if( (int)state >= (int)Common.Const.LevelState.Opened ) {
+               if( state >= Common.Const.LevelState.Opened ) {
                     pushDialogQueue_( DialogType.LoginBonus );
                }
           }

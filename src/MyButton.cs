@@ -11,11 +11,10 @@ public class MyButton : UnityEngine.UI.Button {
 	const float cDeltaY = -8.0f;
 	const float cGray = 0.7f;
 	protected override void DoStateTransition(SelectionState state, bool instant) {
-		const bool hd = true;
 		base.DoStateTransition(state, instant);
 		// Colours change only while the root Image is a raycast target. Otherwise only the offset
 		// moves. Only RGB is set, so alpha is kept.
-		bool bIsFullColorState = (base.GetComponent<Image>().raycastTarget == hd);
+		bool bIsFullColorState = GetComponent<Image>().raycastTarget;
 		switch (state) {
 		case SelectionState.Normal:
 		case SelectionState.Highlighted:

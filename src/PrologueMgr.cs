@@ -570,7 +570,7 @@ public class PrologueMgr : MonoBehaviour {
             }
             // Cloud prefabs are used in turn; Cloud3D must hold at least one, or the modulo
             // divides by zero.
-            mCloud3Ds_[iClou] = (GameObject)Instantiate(Cloud3D[(iClou % cloudKind)]);
+            mCloud3Ds_[iClou] = Instantiate(Cloud3D[(iClou % cloudKind)]);
             mCloud3Ds_[iClou].transform.SetParent(BGs[3].transform);
 
             mObj3dClouds_[iClou] = new Obj3D();

@@ -102,8 +102,7 @@ public class DialogMgr : MonoBehaviour
             return;
         }
 
-        bool closeKeyFlag = Input.GetKeyDown(KeyCode.Escape);
-        if (closeKeyFlag)
+        if (Input.GetKeyDown(KeyCode.Escape))
         {
             // Escape closes at once, without the delay, and overrides any pending click result.
             onClickClose();

@@ -188,8 +188,7 @@ public class InterludeMgr : MonoBehaviour
         }
       }
 
-      bool canEsc = Input.GetKeyDown(KeyCode.Escape);
-      if (canEsc)
+      if (Input.GetKeyDown(KeyCode.Escape))
       {
         transitScene_();
       }

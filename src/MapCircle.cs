@@ -31,14 +31,12 @@ public class MapCircle : MonoBehaviour
 
     string levelName = Common.Const.cLevelName[LevelNo];
 
-    bool isEx = SaveDataMgr.Instance.isExistLevel(levelName);
-    if (isEx)
+    if (SaveDataMgr.Instance.isExistLevel(levelName))
     {
       Common.Const.LevelState levelState = SaveDataMgr.Instance.getLevelState(levelName);
-      int clearedCount = (int)levelState;
       // Jumps to a point in the "Level" animation proportional to the state value, with 6 as the
       // full length.
-      GetComponent<Animator>().Play("Level", 0, 1.0f * clearedCount / 6);
+      GetComponent<Animator>().Play("Level", 0, 1.0f * (int)levelState / 6);
 
       // Levels below Opened, or with no save entry, stay Inactive and never respond to touch.
       if (levelState >= Common.Const.LevelState.Opened)

@@ -125,8 +125,7 @@ public class MapMgr : MonoBehaviour {
           }
 
           if( !Debug.isDebugBuild ) {
-               var db = GameObject.Find( "BackButtonCanvas" ).transform.Find( "Button" ).gameObject;
-               db.SetActive( false );
+               GameObject.Find( "BackButtonCanvas" ).transform.Find( "Button" ).gameObject.SetActive( false );
           }
 
           if( !SoundMgr.Instance.isBgmPlaying() ) {

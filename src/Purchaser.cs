@@ -126,9 +126,8 @@ public class Purchaser : MonoBehaviour, IStoreListener
 			return;
 		}
 
-		string tmp = ELDETEC.TranslateManager.Instance.GetText("40005");
 		ELDETEC.CommonDialogManager.Instance.SetDialog(
-			tmp, null);
+			ELDETEC.TranslateManager.Instance.GetText("40005"), null);
 		ELDETEC.CommonDialogManager.Instance.EnterLoadingDialog(true);
 		//購入処理開始
 		storeController.InitiatePurchase(product);		

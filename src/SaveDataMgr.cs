@@ -81,8 +81,7 @@ public class SaveDataMgr : MonoBehaviour {
 	/// </summary>
 	int getDiffSecFromNow_(DateTime time) {
 		var diffSpan = time - DateTime.Now;
-		int diff = (int)diffSpan.TotalSeconds;
-		return diff;
+		return (int)diffSpan.TotalSeconds;
 	}
 
 	public void init() {

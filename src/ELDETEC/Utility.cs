@@ -183,8 +183,7 @@ namespace ELDETEC
             // descendants are detached.
             if (!child.IsRoot)
             {
-                TreeContainer<T> parent = child.Parent;
-                parent.GetChildren().Remove(child);
+                child.Parent.GetChildren().Remove(child);
             }
         }
 

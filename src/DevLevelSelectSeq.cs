@@ -144,12 +144,12 @@ public class DevLevelSelectSeq : MonoBehaviour {
 				//minutesはseconds÷60で分を求める(整数の除算)
 				int minutes = seconds / 60;
 				//secondsをminutes×60で秒に直してseconds - 直した秒で残る秒を求める
-				int temp = seconds - minutes * 60;
+				int remainSeconds = seconds - minutes * 60;
 				//スタミナが最大値じゃない時は、右側に回復までの残り時間を表示する
 				staminaNum.GetComponent<Text> ().text = staminaN.ToString () 
 					+ " [" 
 						+ minutes //👈分を表示して 
-						+ ":" + temp.ToString("00") //:と一の位までの秒数表示に変えてる
+						+ ":" + remainSeconds.ToString("00") //:と一の位までの秒数表示に変えてる
 						+ "]";
 			}
 		}

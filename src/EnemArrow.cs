@@ -21,8 +21,8 @@ public class EnemArrow : EnemBase {
 	protected override void updateEnem_() {
 		Rigidbody2D rb = GetComponent <Rigidbody2D>();
 		// The −90° offset aligns a sprite drawn pointing up with the direction of travel.
-		float angY = Mathf.Atan2 (rb.velocity.y,rb.velocity.x) * Mathf.Rad2Deg - 90.0f;
-		transform.eulerAngles = new Vector3 (0,0,angY);
+		float ang = Mathf.Atan2 (rb.velocity.y,rb.velocity.x) * Mathf.Rad2Deg - 90.0f;
+		transform.eulerAngles = new Vector3 (0,0,ang);
 	}
 	
 	protected override void onTriggerEnter2DEnem_(Collider2D col) {

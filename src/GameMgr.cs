@@ -331,12 +331,12 @@ public class GameMgr : MonoBehaviour
             // A Retry button is offered only when the next level is not yet Played, which also
             // means it is not cleared. At cLevelMax there is no next key, so only two buttons are
             // shown.
-            bool isNextLevelPlayable = ( (nextSaveKey != null) && (SaveDataMgr.Instance.getLevelState(nextSaveKey) < Common.Const.LevelState.Played) );
+            bool isNextLevelUnplayed = ( (nextSaveKey != null) && (SaveDataMgr.Instance.getLevelState(nextSaveKey) < Common.Const.LevelState.Played) );
 
             // Set active buttons.
             if (isShopVideoRequired) {
                 mButtonPanelAlt1_.SetActive(true);   // Shop + OK
-            } else if (isNextLevelPlayable) {
+            } else if (isNextLevelUnplayed) {
                 mButtonPanelAlt3_.SetActive(true);   // '<' + 'Retry' + '>'
             } else {
                 mButtonPanelAlt2_.SetActive(true);   // '<' + '>'

@@ -166,9 +166,9 @@ public class InterludeMgr : MonoBehaviour
   {
     // When the player came here from the Map, skipping is disabled outside debug builds, so the
     // cutscene must play to the end.
-    bool isDead = (SceneMgr.Instance.isExistPrevScene() && (SceneMgr.Instance.getPrevSceneName() == "Map"));
+    bool isFromMap = (SceneMgr.Instance.isExistPrevScene() && (SceneMgr.Instance.getPrevSceneName() == "Map"));
 
-    if (!isDead || Debug.isDebugBuild)
+    if (!isFromMap || Debug.isDebugBuild)
     {
 
       // A skip needs a full press and release inside this scene, so a release left over from the
@@ -205,10 +205,10 @@ public class InterludeMgr : MonoBehaviour
     if (mFellow_ == Fellow.Akappachi)
     {
       const float cAmplitude = 0.1f;
-      const float cFrequency = 2.0f;
+      const float cPeriod = 2.0f;
 
       // Hover of ±0.1 units with a 2 s period, e.g. peaks at 0.5 s and dips at 1.5 s.
-      float yOffset = cAmplitude * Mathf.Sin(Mathf.PI * 2.0f * mCurTime_ / cFrequency);
+      float yOffset = cAmplitude * Mathf.Sin(Mathf.PI * 2.0f * mCurTime_ / cPeriod);
 
       Vector3 p = FellowRoot.transform.Find("Body").localPosition;
       p.y = mFellowBaseY_ + yOffset;

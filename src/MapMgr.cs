@@ -362,15 +362,15 @@ public class MapMgr : MonoBehaviour {
           if( mShopButton_.activeInHierarchy && mShopBalloon_.activeInHierarchy == false ) {
                int coin = SaveDataMgr.Instance.CoinNum;
                int lowestBuyCost = 999999;
-               int nextHeartLv = SaveDataMgr.Instance.PlayerHeartNumLv;
-               if( nextHeartLv < Common.Const.cPlayerHeartNumLvMax ) {
+               int heartLv = SaveDataMgr.Instance.PlayerHeartNumLv;
+               if( heartLv < Common.Const.cPlayerHeartNumLvMax ) {
                     // The cost table is indexed by the level to be bought, one above the current
                     // level.
-                    lowestBuyCost = Common.Const.cPlayerHeartCost[nextHeartLv+1];
+                    lowestBuyCost = Common.Const.cPlayerHeartCost[heartLv+1];
                }
-               int nextBulletLv = SaveDataMgr.Instance.PlayerBulletNumLv;
-               if( nextBulletLv < Common.Const.cPlayerBulletNumLvMax ) {
-                    int cost = Common.Const.cPlayerBulletCost[nextBulletLv+1];
+               int bulletLv = SaveDataMgr.Instance.PlayerBulletNumLv;
+               if( bulletLv < Common.Const.cPlayerBulletNumLvMax ) {
+                    int cost = Common.Const.cPlayerBulletCost[bulletLv+1];
                     if( lowestBuyCost > cost ) {
                          lowestBuyCost = cost;
                     }

@@ -583,8 +583,8 @@ public class PrologueMgr : MonoBehaviour {
 
     void updateSoraoHimariWaitAnim_()
     {
-        float averageTime = 0.5f;
-        int keyIdx = ((int)(mCurTime_ / averageTime)) % 2;
+        float keyTime = 0.5f;
+        int keyIdx = ((int)(mCurTime_ / keyTime)) % 2;
 
         for (int iSora = 0; iSora < 3; ++iSora)
         {

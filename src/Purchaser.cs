@@ -181,10 +181,10 @@ public class Purchaser : MonoBehaviour, IStoreListener
 		storeController = controller;
 		storeExtensionProvider = extensions;
 
-		GameObject shopo = GameObject.Find("ShopMgr");
-		if(shopo != null){
+		GameObject shopMgrObj = GameObject.Find("ShopMgr");
+		if(shopMgrObj != null){
 			//シーンが見つかったら読み込む
-			ShopMgr shop = shopo.GetComponent<ShopMgr>();
+			ShopMgr shop = shopMgrObj.GetComponent<ShopMgr>();
 			shop.UpdatePrices();
 		}
 	}

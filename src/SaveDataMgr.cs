@@ -275,15 +275,15 @@ public class SaveDataMgr : MonoBehaviour {
 			return Const.cStaminaMax;
 		}
 		/* 1回だけ回復分余分に減った場合でも数値が超えないように */
-		int num = Const.cStaminaMax - ((diff - 1) / Const.cStaminaRecoverySeconds + 1);
+		int staminaNum = Const.cStaminaMax - ((diff - 1) / Const.cStaminaRecoverySeconds + 1);
 		// The full time lies more than max * R ahead. Stamina is restarted from empty, and this
 		// getter changes the saved state.
-		if (num < 0) {
+		if (staminaNum < 0) {
 			/* 数値が異常になった場合はリセット */
 			mNextStaminaFullTime_ = DateTime.Now + TimeSpan.FromSeconds(Const.cStaminaRecoverySeconds * Const.cStaminaMax);
-			num = 0;
+			staminaNum = 0;
 		}
-		return num;
+		return staminaNum;
 	}
 	public bool isStaminaFull() {
 		if (IsStaminaInf) {

@@ -157,9 +157,9 @@ public class SettingMgr : MonoBehaviour
         }
 
         RectTransform storyParentRectTrans = storyParentTrans.GetComponent<RectTransform>();
-        Vector2 tmp = storyParentRectTrans.sizeDelta;
-        tmp.y -= 130f * (6 - nowOpenedWorldNum);
-        storyParentRectTrans.sizeDelta = tmp;
+        Vector2 sizeDelta = storyParentRectTrans.sizeDelta;
+        sizeDelta.y -= 130f * (6 - nowOpenedWorldNum);
+        storyParentRectTrans.sizeDelta = sizeDelta;
     }
 
     void Update()

@@ -432,7 +432,7 @@ public class PrologueMgr : MonoBehaviour {
         mObj3dForest_.updateSpriteTransform(mCameraH_);
 
         // Alternates the two Himari frames every 0.25 s.
-        int curHimKeyIdx = ((int)(mCurTime_ / (0.25f))) % 2;
+        int curHimKeyIdx = ((int)(mCurTime_ / (0.25f))) % cObj3dHimariNum;
         for (int iHim = 0; iHim < cObj3dHimariNum; ++iHim)
         {
             mObj3dHimari_[iHim].mPos.y -= cFallVel_ * Time.deltaTime;
@@ -586,7 +586,7 @@ public class PrologueMgr : MonoBehaviour {
         float keyTime = 0.5f;
         int keyIdx = ((int)(mCurTime_ / keyTime)) % 2;
 
-        for (int iSora = 0; iSora < 3; ++iSora)
+        for (int iSora = 0; iSora < cOnigiriNum; ++iSora)
         {
             // Sorao has three groups but Himari only two, since Onigiri 2 shows Himari_02 through
             // the blink instead.

@@ -126,7 +126,7 @@ public class SettingMgr : MonoBehaviour
                     break;
             }
 
-            Transform t = (int)chara < 8 ? parentTrans.Find("CharPanel" + i) : parentTrans.Find("EnemPanel" + (i - 8));
+            Transform t = chara < Character.Walker ? parentTrans.Find("CharPanel" + i) : parentTrans.Find("EnemPanel" + (i - (int)Character.Walker));
             if (!isOpened)
             {
                 t.Find("Image").GetComponent<Image>().color = new Color(0f, 0f, 0f);
@@ -141,7 +141,7 @@ public class SettingMgr : MonoBehaviour
         Transform storyParentTrans = GameObject.Find("PanelCanvas").transform.Find("StoryPanel").Find("Panel").Find("Mask").Find("Content");
 
         int nowOpenedWorldNum = SaveDataMgr.Instance.OpenedWorldIndex + 1;
-        for (int i = 0; i < 6; ++i)
+        for (int i = 0; i < Common.Const.cWorldMax; ++i)
         {
             bool isOpened = i < nowOpenedWorldNum;
 
@@ -151,14 +151,14 @@ public class SettingMgr : MonoBehaviour
             if (isOpened)
             {
                 Vector2 t_pos = t.localPosition;
-                t_pos.y -= 65f * (6 - nowOpenedWorldNum);
+                t_pos.y -= 65f * (Common.Const.cWorldMax - nowOpenedWorldNum);
                 t.localPosition = t_pos;
             }
         }
 
         RectTransform storyParentRectTrans = storyParentTrans.GetComponent<RectTransform>();
         Vector2 sizeDelta = storyParentRectTrans.sizeDelta;
-        sizeDelta.y -= 130f * (6 - nowOpenedWorldNum);
+        sizeDelta.y -= 130f * (Common.Const.cWorldMax - nowOpenedWorldNum);
         storyParentRectTrans.sizeDelta = sizeDelta;
     }
 

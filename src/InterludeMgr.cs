@@ -264,27 +264,27 @@ public class InterludeMgr : MonoBehaviour
     mCurTime_ += Time.deltaTime;
 
     // Update Sequence.
-    if (mCurTime_ < StateTime_[1])
+    if (mCurTime_ < StateTime_[(int)State.SoraoStop])
     {
       updateSoraoComeIn_();
     }
-    else if (mCurTime_ < StateTime_[2])
+    else if (mCurTime_ < StateTime_[(int)State.FellowAttention])
     {
       updateSoraoStop_();
     }
-    else if (mCurTime_ < StateTime_[3])
+    else if (mCurTime_ < StateTime_[(int)State.Talk])
     {
       updateFellowAttention_();
     }
-    else if (mCurTime_ < StateTime_[4])
+    else if (mCurTime_ < StateTime_[(int)State.SoraoGoOut])
     {
       updateTalk_();
     }
-    else if (mCurTime_ < StateTime_[5])
+    else if (mCurTime_ < StateTime_[(int)State.End])
     {
       updateSoraoGoOut_();
     }
-    else if (mCurTime_ < StateTime_[6])
+    else if (mCurTime_ < StateTime_[(int)State.Max])
     {
       updateEnd_();
     }
@@ -294,12 +294,12 @@ public class InterludeMgr : MonoBehaviour
   {
     updateSoraoRunPos_();
     // Frames are counted from the state's start time so the run cycle always begins at frame 0.
-    updateSoraoRunAnim_(StateTime_[0]);
+    updateSoraoRunAnim_(StateTime_[(int)State.SoraoComeIn]);
   }
 
   private void updateSoraoStop_()
   {
-    if (isTimeJustPassed_(StateTime_[1]))
+    if (isTimeJustPassed_(StateTime_[(int)State.SoraoStop]))
     {
       for (int i = 0; i < cSoraoRunNum; ++i)
       {
@@ -309,23 +309,23 @@ public class InterludeMgr : MonoBehaviour
       mAudioSourceSoraoRun_.Stop();
     }
 
-    updateSoraoWaitAnim_(StateTime_[1]);
+    updateSoraoWaitAnim_(StateTime_[(int)State.SoraoStop]);
   }
 
   private void updateFellowAttention_()
   {
-    if (isTimeJustPassed_(StateTime_[2]))
+    if (isTimeJustPassed_(StateTime_[(int)State.FellowAttention]))
     {
       fellowFlipX_(false);
       FellowRoot.transform.Find("Attention_00").gameObject.SetActive(true);
     }
     // The attention mark shows for 0.5 s, from 2.0 to 2.5 s.
-    if (isTimeJustPassed_(StateTime_[2] + 0.5f))
+    if (isTimeJustPassed_(StateTime_[(int)State.FellowAttention] + 0.5f))
     {
       FellowRoot.transform.Find("Attention_00").gameObject.SetActive(false);
     }
 
-    updateSoraoWaitAnim_(StateTime_[1]);
+    updateSoraoWaitAnim_(StateTime_[(int)State.SoraoStop]);
   }
 
   /// <summary>
@@ -334,79 +334,79 @@ public class InterludeMgr : MonoBehaviour
   /// </summary>
   private void updateTalk_()
   {
-    if (isTimeJustPassed_(StateTime_[3]))
+    if (isTimeJustPassed_(StateTime_[(int)State.Talk]))
     {
       showBalloon(FellowBalloon, BalloonIcon.Question);
     }
-    if (isTimeJustPassed_(StateTime_[3] + 0.5f))
+    if (isTimeJustPassed_(StateTime_[(int)State.Talk] + 0.5f))
     {
       hideBalloon(FellowBalloon);
     }
 
-    if (isTimeJustPassed_(StateTime_[3] + 1.5f))
+    if (isTimeJustPassed_(StateTime_[(int)State.Talk] + 1.5f))
     {
       showBalloon(SoraoBalloon, BalloonIcon.Himari);
     }
-    if (isTimeJustPassed_(StateTime_[3] + 2.0f))
+    if (isTimeJustPassed_(StateTime_[(int)State.Talk] + 2.0f))
     {
       hideBalloon(SoraoBalloon);
     }
 
-    if (isTimeJustPassed_(StateTime_[3] + 2.5f))
+    if (isTimeJustPassed_(StateTime_[(int)State.Talk] + 2.5f))
     {
       // The companion's balloon opened here is closed 0.5 s later at the +3.0 mark.
       fellowSurprised_();
     }
-    if (isTimeJustPassed_(StateTime_[3] + 3.0f))
+    if (isTimeJustPassed_(StateTime_[(int)State.Talk] + 3.0f))
     {
       hideBalloon(FellowBalloon);
     }
 
-    if (isTimeJustPassed_(StateTime_[3] + 4.0f))
+    if (isTimeJustPassed_(StateTime_[(int)State.Talk] + 4.0f))
     {
       fellowFlipX_(true);
       fellowSuggest_();
     }
     if (
-      isTimeJustPassed_(StateTime_[3] + 4.2f) ||
-      isTimeJustPassed_(StateTime_[3] + 4.6f) ||
-      isTimeJustPassed_(StateTime_[3] + 5.0f)
+      isTimeJustPassed_(StateTime_[(int)State.Talk] + 4.2f) ||
+      isTimeJustPassed_(StateTime_[(int)State.Talk] + 4.6f) ||
+      isTimeJustPassed_(StateTime_[(int)State.Talk] + 5.0f)
     )
     {
       fellowSuggestArmDown_();
     }
     if (
-      isTimeJustPassed_(StateTime_[3] + 4.4f) ||
-      isTimeJustPassed_(StateTime_[3] + 4.8f) ||
-      isTimeJustPassed_(StateTime_[3] + 5.2f)
+      isTimeJustPassed_(StateTime_[(int)State.Talk] + 4.4f) ||
+      isTimeJustPassed_(StateTime_[(int)State.Talk] + 4.8f) ||
+      isTimeJustPassed_(StateTime_[(int)State.Talk] + 5.2f)
     )
     {
       fellowSuggestArmUp_();
     }
-    if (isTimeJustPassed_(StateTime_[3] + 5.5f))
+    if (isTimeJustPassed_(StateTime_[(int)State.Talk] + 5.5f))
     {
       fellowFlipX_(false);
       hideBalloon(FellowBalloon);
     }
 
-    if (isTimeJustPassed_(StateTime_[3] + 6.5f))
+    if (isTimeJustPassed_(StateTime_[(int)State.Talk] + 6.5f))
     {
       showBalloon(SoraoBalloon, BalloonIcon.Onpu);
       // Gives Sorao a 10% bump that updateSoraoScale_ then shrinks back.
       setSoraoScale_(1.1f);
     }
-    if (isTimeJustPassed_(StateTime_[3] + 7.0f))
+    if (isTimeJustPassed_(StateTime_[(int)State.Talk] + 7.0f))
     {
       hideBalloon(SoraoBalloon);
     }
 
-    updateSoraoWaitAnim_(StateTime_[1]);
+    updateSoraoWaitAnim_(StateTime_[(int)State.SoraoStop]);
   }
 
   private void updateSoraoGoOut_()
   {
     // Time: [ 10, 14 ]
-    if (isTimeJustPassed_(StateTime_[4]))
+    if (isTimeJustPassed_(StateTime_[(int)State.SoraoGoOut]))
     {
       for (int i = 0; i < cSoraoWaitNum; ++i)
       {
@@ -419,7 +419,7 @@ public class InterludeMgr : MonoBehaviour
     bool isFlipped0 = (SoraoRoot.transform.localPosition.x < FellowRoot.transform.localPosition.x);
 
     updateSoraoRunPos_();
-    updateSoraoRunAnim_(StateTime_[4]);
+    updateSoraoRunAnim_(StateTime_[(int)State.SoraoGoOut]);
 
     bool isFlipped1 = (SoraoRoot.transform.localPosition.x < FellowRoot.transform.localPosition.x);
 
@@ -433,10 +433,10 @@ public class InterludeMgr : MonoBehaviour
     {
       // Mame jumps every 0.5 s from 11 to 12.5 s, and each jump is given time to land first.
       if (
-        isTimeJustPassed_(StateTime_[4] + 1.0f) ||
-        isTimeJustPassed_(StateTime_[4] + 1.5f) ||
-        isTimeJustPassed_(StateTime_[4] + 2.0f) ||
-        isTimeJustPassed_(StateTime_[4] + 2.5f)
+        isTimeJustPassed_(StateTime_[(int)State.SoraoGoOut] + 1.0f) ||
+        isTimeJustPassed_(StateTime_[(int)State.SoraoGoOut] + 1.5f) ||
+        isTimeJustPassed_(StateTime_[(int)State.SoraoGoOut] + 2.0f) ||
+        isTimeJustPassed_(StateTime_[(int)State.SoraoGoOut] + 2.5f)
       )
       {
         fellowJump_(0.7f);
@@ -447,23 +447,23 @@ public class InterludeMgr : MonoBehaviour
     if (mFellow_ != Fellow.Mame)
     {
       if (
-        isTimeJustPassed_(StateTime_[4] + 1.0f) ||
-        isTimeJustPassed_(StateTime_[4] + 1.5f) ||
-        isTimeJustPassed_(StateTime_[4] + 2.0f) ||
-        isTimeJustPassed_(StateTime_[4] + 2.5f) ||
-        isTimeJustPassed_(StateTime_[4] + 3.0f) ||
-        isTimeJustPassed_(StateTime_[4] + 3.5f)
+        isTimeJustPassed_(StateTime_[(int)State.SoraoGoOut] + 1.0f) ||
+        isTimeJustPassed_(StateTime_[(int)State.SoraoGoOut] + 1.5f) ||
+        isTimeJustPassed_(StateTime_[(int)State.SoraoGoOut] + 2.0f) ||
+        isTimeJustPassed_(StateTime_[(int)State.SoraoGoOut] + 2.5f) ||
+        isTimeJustPassed_(StateTime_[(int)State.SoraoGoOut] + 3.0f) ||
+        isTimeJustPassed_(StateTime_[(int)State.SoraoGoOut] + 3.5f)
       )
       {
         fellowSuggestArmDown_();
       }
       else if (
-        isTimeJustPassed_(StateTime_[4] + 1.25f) ||
-        isTimeJustPassed_(StateTime_[4] + 1.75f) ||
-        isTimeJustPassed_(StateTime_[4] + 2.25f) ||
-        isTimeJustPassed_(StateTime_[4] + 2.75f) ||
-        isTimeJustPassed_(StateTime_[4] + 3.25f) ||
-        isTimeJustPassed_(StateTime_[4] + 3.75f)
+        isTimeJustPassed_(StateTime_[(int)State.SoraoGoOut] + 1.25f) ||
+        isTimeJustPassed_(StateTime_[(int)State.SoraoGoOut] + 1.75f) ||
+        isTimeJustPassed_(StateTime_[(int)State.SoraoGoOut] + 2.25f) ||
+        isTimeJustPassed_(StateTime_[(int)State.SoraoGoOut] + 2.75f) ||
+        isTimeJustPassed_(StateTime_[(int)State.SoraoGoOut] + 3.25f) ||
+        isTimeJustPassed_(StateTime_[(int)State.SoraoGoOut] + 3.75f)
       )
       {
         fellowSuggestArmUp_();
@@ -474,7 +474,7 @@ public class InterludeMgr : MonoBehaviour
     {
       // For the first 2 s Sorao runs normally; then over 1 s the screen fades to black and the run
       // sound fades out (e.g. at 12.5 s alpha is 0.5).
-      float timeInState = mCurTime_ - StateTime_[4];
+      float timeInState = mCurTime_ - StateTime_[(int)State.SoraoGoOut];
       const float cFadeTime = 2.0f;
       if (timeInState >= cFadeTime)
       {
@@ -488,7 +488,7 @@ public class InterludeMgr : MonoBehaviour
   private void updateEnd_()
   {
     // Time: [ 14, ]
-    if (isTimeJustPassed_(StateTime_[5]))
+    if (isTimeJustPassed_(StateTime_[(int)State.End]))
     {
       // Ends the scene at 14 s; Stop also handles the case where stopSEAll did not cover this
       // source.
